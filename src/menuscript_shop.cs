@@ -742,3 +742,17 @@ public class StageEnemy {
 	public int wave;
 	public string[] enemyType;
 }
+
+[Serializable]
+public class EnemyData {
+	public int id;
+	public string name;
+	public string prefab;
+	public int health;
+	public int moveSpeed;
+	public int attackSpeed;
+	public int damage;
+	public float stun;
+	public int givecr;
+	public int givexp;
+}
