@@ -114,11 +114,12 @@ namespace UnityEngine
 		public Component GetComponent(string className) { return gameObject.GetComponent(className); }
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
 
+		// As Unity's Instantiate: a new component whose saved (public) fields are copies of this one's.
 		internal Component CloneFor(GameObject go)
 		{
-			var copy = (Component)MemberwiseClone();
+			var copy = (Component)Serialization.CopyFields(this, Activator.CreateInstance(GetType()));
 			copy.gameObject = go;
-			copy.destroyed = false;
+			Serialization.FillArrays(copy);
 			return copy;
 		}
 	}
@@ -134,6 +135,32 @@ namespace UnityEngine
 
 	static class Serialization
 	{
+		internal static object Copy(object value)
+		{
+			if (value is Array array)
+			{
+				var copy = (Array)array.Clone();
+				if (array.Rank == 1)
+					for (int i = 0; i < copy.Length; i++)
+						copy.SetValue(Copy(array.GetValue(i)), i);
+				return copy;
+			}
+			Type type = value?.GetType();
+			if (value == null || value is Object || !type.IsClass || !type.IsSerializable || type.GetConstructor(Type.EmptyTypes) == null)
+				return value;
+			return CopyFields(value, Activator.CreateInstance(type));
+		}
+
+		// The saved (public, not [NonSerialized]) fields of one object copied into another of its class.
+		internal static object CopyFields(object from, object to)
+		{
+			for (Type t = from.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+					if (!f.IsNotSerialized && !f.IsInitOnly)
+						f.SetValue(to, Copy(f.GetValue(from)));
+			return to;
+		}
+
 		// As Unity's loading of saved values does: null elements of an array field of a
 		// [Serializable] class with a parameterless constructor get a new instance.
 		internal static void FillArrays(object target)
