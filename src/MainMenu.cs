@@ -169,14 +169,16 @@ public class MainMenu : MonoBehaviour {
 				if(!readLines[i].Trim().ToString().Equals(string.Empty))
 				{
 					// Lines are matched by index, so the bundled default needs at least as many
-					// lines as the saved file, and each matched line needs two comma-separated
-					// fields.
+					// lines as the saved file, and each matched line needs at least 22
+					// comma-separated fields.
 					first = lines[i].Split(new char[] {','});
 					next = readLines[i].Split(new char[] {','});
 					
-					// Only field 1 is kept from the saved file; every other field comes from the
-					// bundled default. Blank saved lines leave the default line as it is.
+					// Field 1 (status) and field 21 (weaponLvl) are kept from the saved file; every
+					// other field comes from the bundled default. Blank saved lines leave the default
+					// line as it is.
 					first[1] = next[1];
+					first[21] = next[21];
 					lines[i] = string.Empty;
 					
 					for(int j=0; j<first.Length; j++)
@@ -243,5 +245,88 @@ public class MainMenu : MonoBehaviour {
 		pos.z = zDepth;
 		background.transform.position = pos;
 		loadingOperation = Application.LoadLevelAsync(screen);
+	}
+	
+	public virtual void Update ()
+	{
+		if(!loading)
+		{
+			updateTitle();
+			
+			// pressStart and the buttons travel 600 layout units to the left, from past the right
+			// edge onto the bar of Menu1: button 1 comes to rest at 202.
+			int maxMove = 600 * Constants.screenWidth / 800;
+			
+			foreach(Touch t in Input.touches)
+			{
+				// Only the touch with fingerId 0 starting counts.
+				if(t.fingerId < 1 && t.phase == TouchPhase.Began)
+				{
+					if(menuIndex == 0)
+					{
+						// The first tap hides pressStart and starts the buttons sliding in.
+						pressStart.enabled = false;
+						moveX = 0;
+						menuIndex = 1;
+					}
+					else if(menuIndex == 2)
+					{
+						for(int i=0; i<5; i++)
+						{
+							if(menuSelection[i] && button[i].pixelInset.Contains(t.position))
+							{
+								playSound();
+								if(i == 0)
+									loadScreen(1);
+								else if(i == 1)
+									loadScreen(6);
+								else if(i == 2)
+									loadScreen(5);
+								else if(i == 3)
+									loadScreen(8);
+								// Neighbouring buttons overlap by a few pixels: the first hit wins.
+								break;
+							}
+						}
+					}
+				}
+			}
+			
+			if(menuIndex == 0)
+			{
+				// pressStart comes in from the right edge.
+				if(moveX < maxMove)
+				{
+					moveX = moveX + (int)(speed * Time.deltaTime);
+					if(moveX > maxMove)
+						moveX = maxMove;
+					pressStart.pixelOffset = new Vector2(Constants.screenWidth - moveX, pressStart.pixelOffset.y);
+				}
+			}
+			else if(menuIndex == 1)
+			{
+				moveX = moveX + (int)(speed * Time.deltaTime);
+				if(moveX >= maxMove)
+				{
+					moveX = maxMove;
+					menuIndex = 2;
+				}
+				for(int i=0; i<5; i++)
+				{
+					button[i].pixelInset = new Rect(buttonOriginalPos[i].left-moveX, buttonOriginalPos[i].top, buttonOriginalPos[i].width, buttonOriginalPos[i].height);
+					menuText[i].pixelOffset = new Vector2(menuTextOriginalPos[i].x-moveX, menuTextOriginalPos[i].y);
+				}
+			}
+		}
+		else
+		{
+			// The dot count steps through thirds of each second.
+			if(Time.realtimeSinceStartup%1 <= 0.33f)
+				percentage.text = "loading.";
+			else if(Time.realtimeSinceStartup%1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
+		}
 	}
 }

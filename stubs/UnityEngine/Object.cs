@@ -161,12 +161,15 @@ namespace UnityEngine
 			return to;
 		}
 
-		// As Unity's loading of saved values does: null elements of an array field of a
-		// [Serializable] class with a parameterless constructor get a new instance.
+		// As Unity's loading of saved values does: a null public string field becomes "", and null
+		// elements of an array field of a [Serializable] class with a parameterless constructor get a
+		// new instance.
 		internal static void FillArrays(object target)
 		{
 			foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
+				if (f.FieldType == typeof(string) && f.IsPublic && !f.IsNotSerialized && f.GetValue(target) == null)
+					f.SetValue(target, "");
 				Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : null;
 				if (element == null || !element.IsClass || !element.IsSerializable || element.GetConstructor(Type.EmptyTypes) == null
 					|| typeof(Object).IsAssignableFrom(element))
