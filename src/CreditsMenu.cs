@@ -64,6 +64,31 @@ public class CreditsMenu : MonoBehaviour {
 		}
 	}
 	
+	public virtual void Update() {
+		if(!loading) {
+			updateAnimatedUI();
+			
+			bool close = Input.GetKeyDown(KeyCode.Escape);
+			foreach(Touch touch in Input.touches) {
+				// Only the touch with fingerId 0 starting counts.
+				if(touch.fingerId < 1 && touch.phase == TouchPhase.Began && closeButton.pixelInset.Contains(touch.position))
+					close = true;
+			}
+			if(close) {
+				soundPlayer.play("RELOAD_SOUND",false);
+				loadScreen(0);
+			}
+		}
+		else {
+			if(Time.realtimeSinceStartup%1 <= 0.33f)
+				percentage.text = "loading.";
+			else if(Time.realtimeSinceStartup%1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
+		}
+	}
+	
 	public virtual GUITexture updateUIPosition(int x, int y, int w, int h, string @object) {
 		// Multiply before dividing to keep integer precision: 653*1280/800 = 1044, where
 		// 653/800*1280 would give 0.

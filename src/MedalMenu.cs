@@ -122,6 +122,79 @@ public partial class MedalMenu : MonoBehaviour
 		}
 	}
 	
+	public virtual void  Update()
+	{
+		if (!loading)
+		{
+			updateAnimatedUI();
+			// The play-time medals are checked once a second; a new one shows on the page and in
+			// the banner.
+			if (Time.realtimeSinceStartup - checkingTimer >= 1)
+			{
+				checkingTimer = Time.realtimeSinceStartup;
+				checkMedalQualification();
+				updateMedalPage(pageNo);
+			}
+			displayUnlockedMedal();
+			bool close = Input.GetKeyDown(KeyCode.Escape);
+			foreach (Touch touch in Input.touches)
+			{
+				// Only the touch with fingerId 0 starting counts.
+				if (touch.fingerId < 1 && touch.phase == TouchPhase.Began)
+				{
+					// While the description shows, any tap closes it.
+					if (medalMenu2.enabled)
+						closeDescription();
+					else if (closeButton.pixelInset.Contains(touch.position))
+						close = true;
+					else if (scrollButton1.pixelInset.Contains(touch.position))
+					{
+						if (pageNo > 0)
+							updateMedalPage(pageNo - 1);
+					}
+					else if (scrollButton2.pixelInset.Contains(touch.position))
+					{
+						if ((pageNo + 1) * 12 < medals.Length)
+							updateMedalPage(pageNo + 1);
+					}
+					else
+					{
+						for (int jj = 0; jj < 12; jj++)
+						{
+							// Only unlocked medals show their award, so only they open a description.
+							if (awards[jj].enabled && awards[jj].pixelInset.Contains(touch.position))
+							{
+								Medal medal = medals[pageNo * 12 + jj];
+								medalTitle.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(medal.title1, " "), medal.title2);
+								medalDesc.text = medal.description;
+								medalMenu2.enabled = true;
+								medalImage.enabled = true;
+								medalTitle.enabled = true;
+								medalDesc.enabled = true;
+								tapToContinue.enabled = true;
+							}
+						}
+					}
+				}
+			}
+			if (close)
+			{
+				savePlayerDetails();
+				soundPlayer.play("RELOAD_SOUND", false);
+				loadScreen(0);
+			}
+		}
+		else
+		{
+			if (Time.realtimeSinceStartup % 1 <= 0.33f)
+				percentage.text = "loading.";
+			else if (Time.realtimeSinceStartup % 1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
+		}
+	}
+	
 	/// <summary>
 	/// Layout is authored for an 800x480 screen and scaled with integer math, so results truncate:
 	/// x=653 on a 1280-wide screen gives 653*1280/800 = 1044.
@@ -167,6 +240,30 @@ public partial class MedalMenu : MonoBehaviour
 				medals[jj].title2 = values[1];
 				medals[jj].image = values[2];
 				medals[jj].description = values[3];
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Page N shows medals 12N to 12N+11: an unlocked one as its award with its two titles, a
+	/// locked one as a lock, and nothing for the places past the last medal.
+	/// </summary>
+	public virtual void  updateMedalPage(int page)
+	{
+		pageNo = page;
+		for (int jj = 0; jj < 12; jj++)
+		{
+			int medal = page * 12 + jj;
+			bool inList = medal < medals.Length;
+			bool unlocked = inList && medalUnlocked[medal];
+			awards[jj].enabled = unlocked;
+			awardTitle1[jj].enabled = unlocked;
+			awardTitle2[jj].enabled = unlocked;
+			locked[jj].enabled = inList && !unlocked;
+			if (unlocked)
+			{
+				awardTitle1[jj].text = medals[medal].title1;
+				awardTitle2[jj].text = medals[medal].title2;
 			}
 		}
 	}

@@ -70,6 +70,93 @@ public partial class SettingMenu : MonoBehaviour  {
 
 	}
 
+	public virtual void Update()
+	{
+		if(!loading)
+		{
+			bool close = Input.GetKeyDown(KeyCode.Escape);
+			foreach(Touch touch in Input.touches)
+			{
+				// Only the touch with fingerId 0 starting counts.
+				if(touch.fingerId < 1 && touch.phase == TouchPhase.Began)
+				{
+					if(button[0].pixelInset.Contains(touch.position))
+						onOffMusic(true);
+					else if(button[1].pixelInset.Contains(touch.position))
+						onOffMusic(false);
+					else if(button[2].pixelInset.Contains(touch.position))
+						onOffSound(true);
+					else if(button[3].pixelInset.Contains(touch.position))
+						onOffSound(false);
+					else if(resetEnabled && button[4].pixelInset.Contains(touch.position))
+						showResetConfirmation(true);
+					// Buttons 6 and 7 answer the confirmation, so they count only while it shows.
+					else if(button[5].enabled && button[5].pixelInset.Contains(touch.position))
+					{
+						if(!savingLock)
+						{
+							savingLock = true;
+							resetPlayerData();
+							permanentVariable.resetWeaponData();
+							savingLock = false;
+							showResetConfirmation(false);
+						}
+					}
+					else if(button[6].enabled && button[6].pixelInset.Contains(touch.position))
+						showResetConfirmation(false);
+					else if(closeButton.pixelInset.Contains(touch.position))
+						close = true;
+				}
+			}
+			if(close)
+			{
+				soundPlayer.play("RELOAD_SOUND",false);
+				loadScreen(0);
+			}
+		}
+		else
+		{
+			if (Time.realtimeSinceStartup%1 <=0.33f)
+				percentage.text="loading.";
+			else if (Time.realtimeSinceStartup%1 <=0.66f)
+				percentage.text="loading..";
+			else
+				percentage.text="loading...";
+		}
+	}
+
+	//show or hide the yes / no buttons that confirm a reset
+	public virtual void showResetConfirmation(bool show)
+	{
+		button[5].enabled = show;
+		button[6].enabled = show;
+		buttonText[5].enabled = show;
+		buttonText[6].enabled = show;
+		// The reset button asks again only once the question is answered.
+		resetEnabled = !show;
+	}
+
+	//the chosen one of the two music buttons is shown, the other hidden
+	public virtual void onOffMusic(bool onOff)
+	{
+		musicOn = onOff;
+		permanentVariable.musicVolumn = onOff;
+		button[0].enabled = onOff;
+		button[1].enabled = !onOff;
+	}
+
+	//the chosen one of the two sound buttons is shown, the other hidden
+	public virtual void onOffSound(bool onOff)
+	{
+		soundOn = onOff;
+		permanentVariable.soundVolumn = onOff;
+		// Start calls this before it makes the sound player, and then sets it from soundVolumn.
+		if(soundPlayer != null)
+			soundPlayer.setSound(onOff);
+		button[2].enabled = onOff;
+		button[3].enabled = !onOff;
+	}
+
 	public virtual void getAlignmentData()
 	{
 				int[][] info_position = new [] {new[] {135,315}, new[] {135,248},new[] {135,145},new[] {135,65},new[] {135,50}};
