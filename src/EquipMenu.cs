@@ -202,6 +202,8 @@ public partial class EquipMenu : MonoBehaviour {
 		playerName.enabled = false;
 		upgradeMenu.enabled = false;
 		armorUpgradetext.enabled = false;
+		closeButton.enabled = false;
+		closeText.enabled = false;
 		for(i=0 ; i<4 ; i++)
 			gunIcon[i].enabled = false;
 		for(i=0 ; i<infoText.Length ; i++)
@@ -471,6 +473,101 @@ public partial class EquipMenu : MonoBehaviour {
 	}
 	
 	/// <summary>
+	/// Reads the lines in the order savePlayerDetails writes them.
+	/// </summary>
+	public virtual void  loadPlayerDetails ()
+	{
+		int i;
+		System.IO.StreamReader playerReader = System.IO.File.OpenText(Application.persistentDataPath+"/player1.txt");
+		string content = playerReader.ReadToEnd();
+		playerReader.Close();
+		
+		string[] lines = content.Split("\n"[0]);
+		playerName.text = lines[0];
+		player_exp = int.Parse(lines[1]);
+		player_ap = int.Parse(lines[2]);
+		player_cash = int.Parse(lines[3]);
+		player_base_health = int.Parse(lines[4]);
+		player_base_retry = int.Parse(lines[5]);
+		player_base_def = int.Parse(lines[6]);
+		player_base_movement = int.Parse(lines[7]);
+		player_base_supply = int.Parse(lines[8]);
+		player_base_bonus = int.Parse(lines[9]);
+		for(i=0 ; i<6 ; i++)
+			player_ap_slot[i] = int.Parse(lines[10+i]);
+		player_stage_clear = int.Parse(lines[16]);
+		player_medals = lines[17];
+		// The trailing comma leaves an empty last piece, which is skipped.
+		string[] medalData = player_medals.Split(","[0]);
+		for(i=0 ; i<medalData.Length-1 ; i++)
+			medalUnlocked[int.Parse(medalData[i])] = true;
+		player_kills = int.Parse(lines[18]);
+		player_time_spent = int.Parse(lines[19]);
+		
+		getLvl(player_exp);
+		updatePlayerStats();
+	}
+	
+	/// <summary>
+	/// AP, cash, the six stats and the upgrade rows' points. Health and the last four stats gain 10
+	/// per point, lives 1 per point, as Control and SupplyMenu count them.
+	/// </summary>
+	public virtual void  updatePlayerStats ()
+	{
+		infoValue[2].text = ""+player_ap;
+		infoValue[3].text = ""+player_cash;
+		infoValue[4].text = ""+(player_base_health + 10*player_ap_slot[0]);
+		infoValue[5].text = ""+(player_base_retry + player_ap_slot[1]);
+		infoValue[6].text = ""+(player_base_def + 10*player_ap_slot[2])+"%";
+		infoValue[7].text = ""+(player_base_movement + 10*player_ap_slot[3])+"%";
+		infoValue[8].text = ""+(player_base_supply + 10*player_ap_slot[4])+"sec";
+		infoValue[9].text = ""+(player_base_bonus + 10*player_ap_slot[5])+"%";
+		for(int i=0 ; i<6 ; i++)
+			apText[i].text = player_ap_slot[i]+"/"+maxUpgradeLvl[i];
+	}
+	
+	/// <summary>
+	/// Slots 0 to 2 are the guns and slot 3 the melee weapon; -1 is an empty slot. Each name goes
+	/// in the slot's label beside its icon, and a gun's ammo in the value under it.
+	/// </summary>
+	public virtual void  updateWeaponList ()
+	{
+		int i;
+		weaponList = permanentVariable.weaponManager.getPlayerEquippedWeapon();
+		for(i=0 ; i<4 ; i++)
+		{
+			string weaponName = "-";
+			string ammo = "-";
+			if(weaponList[i] >= 0)
+			{
+				weaponName = permanentVariable.weaponManager.weapon[weaponList[i]].weaponName;
+				ammo = ""+permanentVariable.weaponManager.getMaxAmmo(weaponList[i]);
+			}
+			if(i < 3)
+			{
+				infoText[12+i].text = weaponName;
+				infoValue[10+i].text = ammo;
+			}
+			else
+				infoText[16].text = weaponName;
+		}
+	}
+	
+	/// <summary>
+	/// One point costs one AP, up to the slot's maxUpgradeLvl; nothing is saved until
+	/// closeUpgradeMenu.
+	/// </summary>
+	public virtual void  upgradeStat (int slot)
+	{
+		if(player_ap > 0 && player_ap_slot[slot] < maxUpgradeLvl[slot])
+		{
+			player_ap--;
+			player_ap_slot[slot]++;
+			updatePlayerStats();
+		}
+	}
+	
+	/// <summary>
 	/// Level from total exp: the first level costs 50 and each next threshold is 1.17 times the
 	/// last, truncated. Example: 120 exp gives level 2 with 70 left and threshold 58, then level 3
 	/// with 12 left and threshold 67, shown as "3" and "12/67".
@@ -550,6 +647,39 @@ public partial class EquipMenu : MonoBehaviour {
 		position.z = 2;
 		background.transform.position = position;
 		loadingOperation = Application.LoadLevelAsync(screen);
+	}
+	
+	/// <summary>
+	/// Raises the background over the equip screen and moves info_text3, info_text6 to 11,
+	/// info_value3 and info_value5 to 10 beside the upgrade rows; closeUpgradeMenu undoes it.
+	/// </summary>
+	public virtual void  openUpgradeMenu ()
+	{
+		int i,j;
+		// What one more point adds to each stat, in the units updatePlayerStats shows.
+		string[] addedValue = {"+10","+1","+10%","+10%","+10sec","+10%"};
+		Vector3 position = background.transform.position;
+		position.z = 1;
+		background.transform.position = position;
+		upgradeMenu.enabled = true;
+		armorUpgradetext.enabled = true;
+		closeButton.enabled = true;
+		closeText.enabled = true;
+		infoText[2] = updateTextPosition(135,372,"info_text3");
+		infoValue[2] = updateTextPosition(320,372,"info_value3");
+		for(i=0 ; i<6 ; i++)
+		{
+			// The same rows as the upgrade buttons: 340, 270, 220, 170, 120, 70.
+			if(i == 0)	j = 0;
+			else j = 20;
+			infoText[i+5] = updateTextPosition(135,340-j-50*i,"info_text"+(i+5+1));
+			infoValue[i+4] = updateTextPosition(320,340-j-50*i,"info_value"+(i+4+1));
+			addedValueText[i].text = addedValue[i];
+			addedValueText[i].enabled = true;
+			apText[i].enabled = true;
+			upgradeTexts[i].enabled = true;
+			upgradeBUttons[i].enabled = true;
+		}
 	}
 	
 	public virtual void  closeUpgradeMenu ()
@@ -654,6 +784,63 @@ public partial class EquipMenu : MonoBehaviour {
 				unlockedMedals[i] = medal;
 				break;
 			}
+		}
+	}
+	
+	public virtual void  Update ()
+	{
+		int i;
+		if(!loading)
+			updateAnimatedUI();
+		displayUnlockedMedal();
+		if(Time.realtimeSinceStartup - checkingTimer > 1)
+		{
+			checkingTimer = Time.realtimeSinceStartup;
+			checkMedalQualification();
+		}
+		
+		if(!loading)
+		{
+			if(Input.GetKeyDown(KeyCode.Escape))
+				loadScreen(1);
+			else foreach(Touch touch in Input.touches)
+			{
+				// Only the first finger's new touch counts.
+				if(touch.fingerId < 1 && touch.phase == TouchPhase.Began)
+				{
+					if(button.pixelInset.Contains(touch.position))
+						loadScreen(1);
+					// The upgrade menu covers the weapon buttons, and its rows overlap them.
+					else if(upgradeMenu.enabled)
+					{
+						if(closeButton.pixelInset.Contains(touch.position))
+							closeUpgradeMenu();
+						for(i=0 ; i<6 ; i++)
+							if(upgradeBUttons[i].pixelInset.Contains(touch.position))
+								upgradeStat(i);
+					}
+					else if(upgradeButton.enabled && upgradeButton.pixelInset.Contains(touch.position))
+						openUpgradeMenu();
+					else
+					{
+						for(i=0 ; i<weaponButton.Length ; i++)
+							if(weaponButton[i].enabled && weaponButton[i].pixelInset.Contains(touch.position))
+							{
+								permanentVariable.weaponManager.currentEquippedWeapon = weaponList[i];
+								loadScreen(4);
+							}
+					}
+				}
+			}
+		}
+		else
+		{
+			if(Time.realtimeSinceStartup%1 <= 0.33f)
+				percentage.text = "loading.";
+			else if(Time.realtimeSinceStartup%1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
 		}
 	}
 	

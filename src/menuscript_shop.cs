@@ -263,6 +263,41 @@ public partial class ShopMenu : MonoBehaviour {
 		weaponInfoBackground[1].enabled = false;
 	}
 	
+	public void getAlignmentData() {
+		int h;
+		// Six stat rows, 46 design px apart, in the order of the WeaponManager getters: ammo,
+		// damage, shots, reload speed, bullet speed and weight. loadMeleeMenu moves damage and
+		// reload speed into the first two rows, the only ones bg_shopmelee2 covers.
+		infoText = new GUIText[6];
+		for(h = 0; h < 6; h++) {
+			infoText[h] = updateTextPosition(388,263-46*h,"info_text"+(h+1));
+			infoText[h].enabled = false;
+		}
+		
+		// Values 0 to 5 sit beside the six rows. Values 6 to 9 (name, category, price and level)
+		// sit above the panel and show in both menus.
+		infoValue = new GUIText[10];
+		for(h = 0; h < 6; h++)
+			infoValue[h] = updateTextPosition(520,263-46*h,"info_value"+(h+1));
+		infoValue[6] = updateTextPosition(388,365,"info_value7");
+		infoValue[7] = updateTextPosition(388,343,"info_value8");
+		infoValue[8] = updateTextPosition(520,343,"info_value9");
+		infoValue[9] = updateTextPosition(520,365,"info_value10");
+		for(h = 0; h < infoValue.Length; h++)
+			infoValue[h].enabled = false;
+		
+		// Buy, upgrade and equip, one above the other to the right of the panel, sized and
+		// labelled like the close button.
+		controlButton = new GUITexture[3];
+		controlText = new GUIText[3];
+		for(h = 0; h < 3; h++) {
+			controlButton[h] = updateUIPosition(645,230-100*h,147,74,"control_button"+(h+1));
+			controlButton[h].enabled = false;
+			controlText[h] = updateTextPosition(680,255-100*h,"control_text"+(h+1));
+			controlText[h].enabled = false;
+		}
+	}
+	
 	/// <summary>
 	/// Maps a position laid out for an 800x480 screen onto the real screen with integer math. For
 	/// example, x=385 on a 1600-wide screen becomes 770. The named object must exist and carry a
@@ -460,6 +495,88 @@ public partial class ShopMenu : MonoBehaviour {
 			weaponList = permanentVariable.weaponManager.getWeaponByCategory(3,currentWeaponLevel+1);
 		pageNo = 0;
 		start = true;
+	}
+	
+	public void updatePage(int step) {
+		int h;
+		int index;
+		int lastPage = 0;
+		if(weaponList != null)
+			lastPage = (weaponList.Length-1)/5;
+		if(step != 0 && pageNo+step >= 0 && pageNo+step <= lastPage) {
+			pageNo += step;
+			// selectedWeapon counts from the top of the page, so it would now point at another
+			// weapon than the one shown.
+			selectedWeapon = -1;
+			selectWeapon();
+		}
+		
+		for(h = 0; h < 5; h++) {
+			index = pageNo*5 + h;
+			if(weaponList != null && index < weaponList.Length) {
+				itemName[h].text = permanentVariable.weaponManager.weapon[weaponList[index]].weaponName;
+				if(permanentVariable.weaponManager.weapon[weaponList[index]].status == 1)
+					itemPrice[h].text = permanentVariable.weaponManager.weapon[weaponList[index]].weaponPrice+"cr";
+				else
+					itemPrice[h].text = "Owned";
+				itemName[h].enabled = true;
+				itemPrice[h].enabled = true;
+				gunIcon[h].enabled = true;
+			}else {
+				itemName[h].enabled = false;
+				itemPrice[h].enabled = false;
+				gunIcon[h].enabled = false;
+			}
+		}
+	}
+	
+	public void selectSlotWeaponInList() {
+		selectedWeapon = -1;
+		if(weaponList != null)
+			for(int h = 0; h < weaponList.Length; h++)
+				if(weaponList[h] == permanentVariable.weaponManager.currentEquippedWeapon) {
+					// Turns to the page holding it first, since a page change clears the selection.
+					updatePage(h/5-pageNo);
+					selectedWeapon = h%5;
+				}
+		selectWeapon();
+	}
+	
+	public void selectWeapon() {
+		int h;
+		int index = pageNo*5 + selectedWeapon;
+		if(selectedWeapon > -1 && weaponList != null && index < weaponList.Length) {
+			int weapon = weaponList[index];
+			ShopWeapon shopWeapon = permanentVariable.weaponManager.weapon[weapon];
+			if(!meleeMenu) {
+				infoValue[0].text = ""+permanentVariable.weaponManager.getMaxAmmo(weapon);
+				infoValue[1].text = ""+permanentVariable.weaponManager.getDamage(weapon);
+				infoValue[2].text = ""+permanentVariable.weaponManager.getShots(weapon);
+				infoValue[3].text = ""+permanentVariable.weaponManager.getReloadSpeed(weapon);
+				infoValue[4].text = ""+permanentVariable.weaponManager.getBulletSpeed(weapon);
+				infoValue[5].text = ""+permanentVariable.weaponManager.getWeight(weapon);
+			}else {
+				// The rows loadMeleeMenu gave to damage and reload speed.
+				infoValue[0].text = ""+permanentVariable.weaponManager.getDamage(weapon);
+				infoValue[1].text = ""+permanentVariable.weaponManager.getReloadSpeed(weapon);
+			}
+			infoValue[6].text = shopWeapon.weaponName;
+			infoValue[7].text = shopWeapon.weaponCategoryText;
+			infoValue[8].text = shopWeapon.weaponPrice+"cr";
+			infoValue[9].text = "LV: "+shopWeapon.weaponLvl;
+			
+			// The same status checks as buyWeapon, upgradeWeapon and equipWeapon.
+			controlButton[0].enabled = shopWeapon.status == 1;
+			controlButton[1].enabled = shopWeapon.status > 1 && shopWeapon.weaponLvl < 10;
+			controlButton[2].enabled = shopWeapon.status == 2 && permanentVariable.weaponManager.currentEquippedWeapon >= 0;
+		}else {
+			for(h = 0; h < infoValue.Length; h++)
+				infoValue[h].text = "";
+			for(h = 0; h < controlButton.Length; h++)
+				controlButton[h].enabled = false;
+		}
+		for(h = 0; h < controlButton.Length; h++)
+			controlText[h].enabled = controlButton[h].enabled;
 	}
 	
 	public void updateAnimatedUI() {
@@ -696,6 +813,90 @@ public partial class ShopMenu : MonoBehaviour {
 			if(unlockedMedals[i] == -1) {
 			unlockedMedals[i] = medal;
 			break;
+		}
+	}
+	
+	public void Update() {
+		int h;
+		if(start)
+			updateAnimatedUI();
+		
+		displayUnlockedMedal();
+		if(Time.realtimeSinceStartup - checkingTimer > 1) {
+			checkingTimer = Time.realtimeSinceStartup;
+			// Counts the unlocked medals before and after the check, so a medal won here is
+			// saved at once.
+			int unlocked = 0;
+			for(h = 0; h < medalUnlocked.Length; h++)
+				if(medalUnlocked[h])
+					unlocked++;
+			checkMedalQualification();
+			for(h = 0; h < medalUnlocked.Length; h++)
+				if(medalUnlocked[h])
+					unlocked--;
+			if(unlocked < 0)
+				savePlayerDetails();
+		}
+		
+		if(!loading) {
+			bool close = Input.GetKeyDown(KeyCode.Escape);
+			foreach(Touch touch in Input.touches) {
+				// Only the first finger's new touch counts, and a touch within 0.2 s of the last
+				// one handled is taken for the same one.
+				if(touch.fingerId < 1 && touch.phase == TouchPhase.Began && Time.realtimeSinceStartup - keytimer > 0.2f) {
+					keytimer = Time.realtimeSinceStartup;
+					int tab = -1;
+					for(h = 0; h < 3; h++) {
+						if(typetab[h].enabled && typetab[h].pixelInset.Contains(touch.position)) {
+							currentWeaponCategory = h;
+							tab = h;
+						}
+						if(shoptab[h].enabled && shoptab[h].pixelInset.Contains(touch.position)) {
+							currentWeaponLevel = h;
+							tab = h;
+						}
+					}
+					if(tab > -1) {
+						updateWeaponList();
+						updatePage(0);
+						selectSlotWeaponInList();
+					}
+					
+					for(h = 0; h < 2; h++)
+						if(scrollButton[h].enabled && scrollButton[h].pixelInset.Contains(touch.position))
+							updatePage(h*2-1);
+					
+					for(h = 0; h < 5; h++)
+						if(shopButton[h].pixelInset.Contains(touch.position) && weaponList != null && pageNo*5+h < weaponList.Length) {
+							selectedWeapon = h;
+							selectWeapon();
+						}
+					
+					if(controlButton[0].enabled && controlButton[0].pixelInset.Contains(touch.position)) {
+						buyWeapon();
+						// Shows "Owned" in the list.
+						updatePage(0);
+					}else if(controlButton[1].enabled && controlButton[1].pixelInset.Contains(touch.position))
+						upgradeWeapon();
+					else if(controlButton[2].enabled && controlButton[2].pixelInset.Contains(touch.position))
+						equipWeapon();
+					
+					if(closeButton.pixelInset.Contains(touch.position))
+						close = true;
+				}
+			}
+			if(close) {
+				savePlayerDetails();
+				permanentVariable.saveWeapons();
+				loadScreen(3);
+			}
+		}else {
+			if(Time.realtimeSinceStartup%1 <= 0.33f)
+				percentage.text = "loading.";
+			else if(Time.realtimeSinceStartup%1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
 		}
 	}
 	
