@@ -14,6 +14,7 @@ public class LoseMenu : MonoBehaviour {
 	public GUIText percentage;
 	
 	public bool loading;
+	public float pressTimer;
 	public AsyncOperation loadingOperation;
 	
 	public SoundPlayer soundPlayer;
@@ -65,6 +66,8 @@ public class LoseMenu : MonoBehaviour {
 			soundPlayer.setSound(permanentVariable.soundVolumn);
 			
 	    	soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
+			
+			pressTimer = Time.realtimeSinceStartup;
 			
 		}
 		
@@ -163,6 +166,43 @@ public class LoseMenu : MonoBehaviour {
 		
 		loadingOperation = Application.LoadLevelAsync(screen);
 	
+	}
+	
+	public void Update () {
+		
+		if ( !loading ) {
+			
+			// Touches are ignored for 2 seconds after setup, as on the win screen.
+			if ( Time.realtimeSinceStartup - pressTimer > 2 ) {
+				
+				foreach ( Touch t in Input.touches ) {
+					
+					// Only the touch with fingerId 0 starting counts: the first button retries
+					// the same stage, the second goes back to the stage menu.
+					if ( t.fingerId < 1 && t.phase == TouchPhase.Began ) {
+						if ( button[0].pixelInset.Contains( t.position ) ) {
+							loadScreen(2);
+							soundPlayer.play("RELOAD_SOUND", false);
+						}
+						else if ( button[1].pixelInset.Contains( t.position ) ) {
+							loadScreen(1);
+							soundPlayer.play("RELOAD_SOUND", false);
+						}
+					}
+				}
+			}
+		}
+		else {
+			
+			// The dot count steps through thirds of each second.
+			if ( Time.realtimeSinceStartup % 1 <= 0.33f )
+				percentage.text = ("loading.");
+			else if ( Time.realtimeSinceStartup % 1 <= 0.66f )
+				percentage.text = ("loading..");
+			else
+				percentage.text = ("loading...");
+		}
+		
 	}
 	
 	public void Main () {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.IO;
 
 [System.Serializable]
 
@@ -174,6 +175,72 @@ public partial class StageMenu : MonoBehaviour {
             soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
         }
     }
+
+	public virtual void Update ()
+	{
+		if (!loading)
+		{
+			updateAnimatedUI();
+
+			// Input counts only once the current view has finished animating in.
+			if (buttonReady)
+			{
+				if (Input.GetKeyDown(KeyCode.Escape))
+					backMenu();
+				else
+				{
+					foreach (Touch t in Input.touches)
+					{
+						// Only the touch with fingerId 0 starting counts.
+						if (t.fingerId < 1)
+						if (t.phase == TouchPhase.Began)
+						{
+							if (button.pixelInset.Contains(t.position))
+								backMenu();
+							else if (button2.pixelInset.Contains(t.position))
+								loadScreen(3);
+							else if (planetBg.enabled)
+							{
+								// Planets past the last unlocked one do not open.
+								for (int i = 0; i <= unlockedPlanet; i++)
+								{
+									if (planets[i].pixelInset.Contains(t.position))
+									{
+										selectPage(i);
+										resetMenu2();
+									}
+								}
+							}
+							else
+							{
+								// Button i of the page is stage pageNo*12+i+1; a locked stage does
+								// nothing.
+								for (int i = 0; i < 12; i++)
+								{
+									if (selectButton[i].pixelInset.Contains(t.position) && stageStatus[pageNo*12 + i] > 0)
+									{
+										permanentVariable.currentStage = pageNo*12 + i + 1;
+										soundPlayer.play("RELOAD_SOUND", false);
+										loadScreen(2);
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		else
+		{
+			// The dot count steps through thirds of each second.
+			if (Time.realtimeSinceStartup%1 <= 0.33f)
+				percentage.text = "loading.";
+			else if (Time.realtimeSinceStartup%1 <= 0.66f)
+				percentage.text = "loading..";
+			else
+				percentage.text = "loading...";
+		}
+	}
 
     public virtual void getAlignmentData()
 	{
@@ -515,6 +582,79 @@ public partial class StageMenu : MonoBehaviour {
 	{
 		pageNo = index;
 		changePage(0);
+	}
+
+	public virtual void loadStageData()
+	{
+		var sr = File.OpenText(Application.persistentDataPath + "/player1.txt");
+		var input = sr.ReadToEnd();
+		sr.Close();
+		var results = input.Split("\n"[0]);
+
+		// Line 16 is the highest cleared stage: the stages up to it are cleared (2), the next one
+		// is open (1) and the rest are locked (0).
+		stageCleared = int.Parse(results[16]);
+
+		stages = new string[maxStage];
+		stageStatus = new int[maxStage];
+		for (int i = 0; i < maxStage; i++)
+		{
+			stages[i] = "Stage " + (i + 1);
+			if (i + 1 <= stageCleared)
+				stageStatus[i] = 2;
+			else if (i + 1 == stageCleared + 1)
+				stageStatus[i] = 1;
+			else
+				stageStatus[i] = 0;
+
+			// Twelve stages to a planet; the planet of the last stage that is not locked (the
+			// open one) is the last planet that can be opened.
+			if (stageStatus[i] > 0)
+				unlockedPlanet = i / 12;
+		}
+	}
+
+	public virtual void changePage(int step)
+	{
+		pageNo += step;
+		if (pageNo < 0)
+			pageNo = 0;
+		if (pageNo > planets.Length - 1)
+			pageNo = planets.Length - 1;
+
+		stageTitle.text = "Planet " + (pageNo + 1);
+		for (int i = 0; i < 12; i++)
+		{
+			selectButtonText[i].text = stages[pageNo*12 + i];
+			if (stageStatus[pageNo*12 + i] == 2)
+				stageStatusText[i].text = "Cleared";
+			else if (stageStatus[pageNo*12 + i] == 1)
+				stageStatusText[i].text = "Open";
+			else
+				stageStatusText[i].text = "Locked";
+		}
+	}
+
+	public virtual void backMenu()
+	{
+		if (planetBg.enabled)
+			loadScreen(0);
+		else
+		{
+			// The stage panel and its buttons are closed again, so that the next page opens the
+			// way the first did and buttonReady turns true again.
+			stageMenu1 = updateUIPosition(0, 240, 645, 0, "stage1");
+			stageTitle.enabled = false;
+			for (int i = 0; i < 12; i++)
+			{
+				selectButton[i].pixelInset = selectOriginalPos[i];
+				selectButton[i].enabled = false;
+				selectButtonText[i].enabled = false;
+				stageStatusText[i].enabled = false;
+			}
+			selectButtonSpeed = 0;
+			resetMenu1();
+		}
 	}
 
 
