@@ -39,7 +39,8 @@ static class Prefabs
 					type == Constants.GRENADE || type == Constants.GRENADE2 ? typeof(Grenade) : type == Constants.LASER2 ? typeof(Laser) : typeof(Bullet));
 			Prefab(weapon[9], null, 1, typeof(ParticleSystem));
 		}
-		Prefab("Prefabs/obstacle/Obstacle", "obstacle", 128, typeof(OTSprite), typeof(BoxCollider), typeof(Obstacle));
+		// A Rigidbody, so that shots (which have none) collide with it.
+		Prefab("Prefabs/obstacle/Obstacle", "obstacle", 128, typeof(OTSprite), typeof(BoxCollider), typeof(Rigidbody), typeof(Obstacle));
 		Prefab("Prefabs/map/Map", null, 256, typeof(OTSprite));
 		Prefab("Prefabs/Tile0", null, 256, typeof(OTSprite));
 	}

@@ -106,7 +106,8 @@ namespace UnityEngine
 		}
 
 		// Every two live objects with enabled BoxColliders whose boxes overlap in x and y, and did not in
-		// the previous frame, get OnCollisionEnter on each of their components.
+		// the previous frame, get OnCollisionEnter on each of their components; as in Unity, one of
+		// the two must have a Rigidbody.
 		static void Collide()
 		{
 			var boxes = objects.Where(o => !o.destroyed)
@@ -115,7 +116,8 @@ namespace UnityEngine
 			for (int i = 0; i < boxes.Count; i++)
 				for (int j = i + 1; j < boxes.Count; j++)
 				{
-					if (!Overlap(boxes[i].box, boxes[j].box)) continue;
+					if (!Overlap(boxes[i].box, boxes[j].box)
+						|| boxes[i].o.GetComponent<Rigidbody>() == null && boxes[j].o.GetComponent<Rigidbody>() == null) continue;
 					var pair = (boxes[i].o, boxes[j].o);
 					now.Add(pair);
 					if (touching.Contains(pair)) continue;
