@@ -48,7 +48,7 @@ public class Explosion : MonoBehaviour {
 			distance = MapTiles.mapMoveX - posOnMap.x;
 			posOnMap.x = MapTiles.mapMoveX;
 			Vector3 position = transform.position;
-			position.x = distance;
+			position.x -= distance;
 			transform.position = position;
 		}
 		if(posOnMap.y != MapTiles.mapMoveY)
@@ -56,7 +56,7 @@ public class Explosion : MonoBehaviour {
 			distance = MapTiles.mapMoveY - posOnMap.y;
 			posOnMap.y = MapTiles.mapMoveY;
 			Vector3 position = transform.position;
-			position.y = distance;
+			position.y -= distance;
 			transform.position = position;
 		}
 		// Expires one real second after reset; before reset destroyTime is 0, so it never expires.

@@ -35,6 +35,16 @@ public partial class Obstacle : MonoBehaviour
 		otSprite._size = new Vector2(sizeX, sizeY);
 	}
 	
+	/// <summary>
+	/// World units are screen pixels centred on 0 with y up, so rect is the sprite's box with x, y at
+	/// its bottom-left corner, as Rect.Contains reads it in Control.collideObstacle. For example, a
+	/// 100x60 sprite at (50, 40) gives (0, 10, 100, 60).
+	/// </summary>
+	public virtual void updateRect()
+	{
+		rect = new Rect(transform.position.x - otSprite._size.x / 2, transform.position.y - otSprite._size.y / 2, otSprite._size.x, otSprite._size.y);
+	}
+	
 	public virtual void placeOnMap(Vector2 pos)
 	{
 		health = 100;

@@ -123,6 +123,8 @@ public partial class Player : MonoBehaviour
 		boxCollider = (BoxCollider)GetComponent(typeof(BoxCollider));
 		meshRenderer = (MeshRenderer)GetComponent(typeof(MeshRenderer));
 		deadTime = 0;
+		// -1 makes the first changeSprite pick a walk even when it faces up (direction 0).
+		prevDirection = -1;
 
 		this.isAI = isAI;
 		
@@ -203,6 +205,28 @@ public partial class Player : MonoBehaviour
 
 	public virtual void setIndicator(int no) {
 		indicatorNo = no;
+	}
+	
+	/// <summary>
+	/// Shows this enemy's indicator at the screen's edge toward it. World units are screen pixels
+	/// centred on 0, so half the screen is added to get the GUI position (origin bottom-left), which
+	/// is then kept inside the screen. For example, an enemy at (600, 0) on 800x480 puts a 50x50
+	/// indicator at (750, 240).
+	/// </summary>
+	public virtual void setIndicator() {
+		GUITexture indicator = MapTiles.indicators[indicatorNo];
+		float x = transform.position.x + Constants.screenWidth / 2;
+		float y = transform.position.y + Constants.screenHeight / 2;
+		if (x < 0)
+			x = 0;
+		else if (x > Constants.screenWidth - indicator.pixelInset.width)
+			x = Constants.screenWidth - indicator.pixelInset.width;
+		if (y < 0)
+			y = 0;
+		else if (y > Constants.screenHeight - indicator.pixelInset.height)
+			y = Constants.screenHeight - indicator.pixelInset.height;
+		indicator.pixelInset = new Rect(x, y, indicator.pixelInset.width, indicator.pixelInset.height);
+		indicator.enabled = true;
 	}
 	
 	public virtual void setHealth(int health) {
@@ -1018,7 +1042,7 @@ public partial class Player : MonoBehaviour
 					Control.player_exp += xp;
 					// The cash bonus is a percent of the kill reward. For example, cash 20 with
 					// bonus 50 gives 20 + 10 = 30.
-					Control.player_cash += cash + cash * cashBonus / 100;
+					Control.player_cash += cash + cash * Control.playerInfo.cashBonus / 100;
 					Control.enemyKilled++;
 					Control.player_kills++;
 				}
@@ -1095,6 +1119,31 @@ public partial class Player : MonoBehaviour
 			smoothPerC--;
 		
 		healthBar.pixelInset = new Rect(healthXPos, healthYPos, smoothPerC, healthHeight);
+	}
+	
+	/// <summary>
+	/// equipWeapon sets switchAnim to 1. The next call notes the time in switchAnimTime, and over the
+	/// following 0.3 s the switch icon rises from just below the screen's edge to where Control.Start
+	/// placed it (360, 0, 114, 47 of the 800x480 layout), where it stays once switchAnim is back to 0.
+	/// </summary>
+	public virtual void updateSwitchAnimation()
+	{
+		if (switchAnim == 1)
+		{
+			switchAnim = 2;
+			switchAnimTime = Time.realtimeSinceStartup;
+		}
+		if (switchAnim == 2)
+		{
+			float passed = Time.realtimeSinceStartup - switchAnimTime;
+			if (passed < 0.3f)
+				weaponIcon = updateUIPosition(360, (int)(-47 * (0.3f - passed) / 0.3f), 114, 47, weaponIcon);
+			else
+			{
+				switchAnim = 0;
+				weaponIcon = updateUIPosition(360, 0, 114, 47, weaponIcon);
+			}
+		}
 	}
 	
 	public virtual void OnCollisionEnter(Collision collision)
