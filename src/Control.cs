@@ -134,6 +134,9 @@ public partial class Control : MonoBehaviour
             gameLose = false;
             supplyMenu = false;
             pauseGame = false;
+            supplyUnlock = false;
+            // MapTiles.createPlayer puts slot 0 in the hero's hands.
+            weaponUse = 0;
 
             screenArea = new Rect(Constants.startX, -Constants.startY, Constants.screenWidth, Constants.screenHeight);
 
@@ -256,6 +259,202 @@ public partial class Control : MonoBehaviour
             initTutorial();
         }
 
+    }
+
+    // Update is called once per frame
+    public virtual void Update()
+    {
+        if (gameEnd)
+        {
+            // The result screen follows after a short wait, so the last death or kill can be seen.
+            // loading makes the rewards and saves happen once.
+            if (!loading)
+            {
+                if (gameEndTimer == 0)
+                    gameEndTimer = Time.realtimeSinceStartup;
+                else if (Time.realtimeSinceStartup - gameEndTimer > 2)
+                {
+                    loading = true;
+                    if (!gameLose)
+                    {
+                        calculateReward();
+                        permanentVariable.saveWeapons();
+                    }
+                    // Levels reached by the last kills or the clear bonus get their AP before the
+                    // save; the next stage starts with the saved exp as already counted.
+                    getLvl(player_exp);
+                    savePlayerDetails();
+                    if (!gameLose) loadScreen(9);
+                    else loadScreen(10);
+                }
+            }
+        }
+        else if (!gameStart)
+        {
+            if (tutorialOn)
+            {
+                foreach (Touch touch in Input.touches)
+                    if (touch.phase == TouchPhase.Began)
+                    {
+                        // help_button1 is hidden on the first page.
+                        if (tutorialButton[0].enabled && tutorialButton[0].pixelInset.Contains(touch.position))
+                            updateTutorialPage(-1);
+                        else if (tutorialButton[1].enabled && tutorialButton[1].pixelInset.Contains(touch.position))
+                            updateTutorialPage(1);
+                    }
+            }
+            else
+                updateGetReadyText();
+        }
+        else if (pauseGame)
+        {
+            // While the supply menu is open it takes the touches itself.
+            if (!supplyMenu)
+            {
+                foreach (Touch touch in Input.touches)
+                    if (touch.phase == TouchPhase.Began)
+                    {
+                        if (pauseButtons[0].enabled && pauseButtons[0].pixelInset.Contains(touch.position))
+                        {
+                            enablePauseMenu(false);
+                            pauseGame = false;
+                        }
+                        else if (pauseButtons[1].enabled && pauseButtons[1].pixelInset.Contains(touch.position))
+                        {
+                            // Quit asks first: buttons 3 (yes) and 4 (no) take the place of 1 and 2.
+                            for (int i = 0; i < 4; i++)
+                            {
+                                pauseButtons[i].enabled = i >= 2;
+                                pauseButtontext[i].enabled = i >= 2;
+                            }
+                        }
+                        else if (pauseButtons[2].enabled && pauseButtons[2].pixelInset.Contains(touch.position))
+                        {
+                            savePlayerDetails();
+                            loadScreen(1);
+                        }
+                        else if (pauseButtons[3].enabled && pauseButtons[3].pixelInset.Contains(touch.position))
+                            enablePauseMenu(true);
+                    }
+            }
+        }
+        else
+        {
+            bool touchLeftAnalog = false;
+            touchRightAnalog = false;
+            foreach (Touch touch in Input.touches)
+            {
+                // A lifted finger no longer holds a stick.
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                    continue;
+
+                if (leftControlArea.Contains(touch.position))
+                {
+                    touchLeftAnalog = true;
+                    moveSpd = getLeftButtonResponse(touch);
+                    leftAnalog.pixelInset = new Rect(touch.position.x - analogButton / 2, touch.position.y - analogButton / 2, analogButton, analogButton);
+
+                    float moveX = Mathf.Cos(radian) * moveSpd * movePercentage / 100 * Time.deltaTime;
+                    float moveY = Mathf.Sin(radian) * moveSpd * movePercentage / 100 * Time.deltaTime;
+                    // Scrolling the map by (moveX, moveY) moves the obstacles the other way, so
+                    // they are tested shifted by the opposite of the move.
+                    if (!collideObstacle(-moveX, -moveY))
+                        tileMap.updateMove(moveX, moveY);
+                    playerInfo.changeSprite(radian);
+                    playerInfo.playAnim(true);
+                }
+                else if (rightControlArea.Contains(touch.position))
+                {
+                    touchRightAnalog = true;
+                    rightAnalog.pixelInset = new Rect(touch.position.x - analogButton / 2, touch.position.y - analogButton / 2, analogButton, analogButton);
+
+                    // A melee weapon strikes toward the stick, once per its reload time.
+                    if (playerInfo.weapon.type == Constants.MELEE)
+                    {
+                        if (Time.realtimeSinceStartup - lastMeleeTime > playerInfo.weapon.reload)
+                        {
+                            lastMeleeTime = Time.realtimeSinceStartup;
+                            radian2 = Mathf.Atan2(touch.position.y - controlArea / 2, touch.position.x - (Constants.screenWidth - controlArea / 2));
+                            playerInfo.performMelee(radian2);
+                        }
+                    }
+                    else
+                        getRightButtonResponse(touch);
+                }
+                else if (touch.phase == TouchPhase.Began)
+                {
+                    if (WeaponSwapArea.Contains(touch.position))
+                    {
+                        weaponUse = (weaponUse + 1) % 4;
+                        playerInfo.equipWeapon(weapons[weaponUse], weaponUse);
+                    }
+                    else if (pauseButton.pixelInset.Contains(touch.position))
+                    {
+                        pauseGame = true;
+                        enablePauseMenu(true);
+                    }
+                    else if (supplyUnlock && supplyButton.pixelInset.Contains(touch.position))
+                    {
+                        supplyMenu = true;
+                        pauseGame = true;
+                        supplyMenuInfo.Initialize();
+                    }
+                }
+            }
+
+            if (!touchLeftAnalog)
+            {
+                leftAnalog.pixelInset = leftAnalogOriPos;
+                // The hero stands on the frame the finger leaves only, so a strike, spawn or
+                // death animation is not cut short.
+                if (prevTouchLeftAnalog) playerInfo.playDirection();
+            }
+            prevTouchLeftAnalog = touchLeftAnalog;
+            if (!touchRightAnalog) rightAnalog.pixelInset = rightAnalogOriPos;
+
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                pauseGame = true;
+                enablePauseMenu(true);
+            }
+
+            getLvl(player_exp);
+            // getLvl writes the cash only when exp changes; the supply menu spends cash alone.
+            cashText.text = "" + player_cash;
+            stageText.text = "" + MapTiles.level;
+
+            // A grenade or rocket blast sets shakeTimer; the camera shakes for half a second and
+            // then rests at the origin again.
+            if (shakeTimer > 0)
+            {
+                if (Time.realtimeSinceStartup - shakeTimer < 0.5f)
+                    earthQuake();
+                else
+                {
+                    shakeTimer = 0;
+                    cameraView.transform.position = new Vector3(0, 0, cameraView.transform.position.z);
+                }
+            }
+
+            // Once a second: the supply countdown and the medal rules, which read the level text
+            // getLvl wrote above.
+            if (Time.realtimeSinceStartup - checkingTimer >= 1)
+            {
+                checkingTimer = Time.realtimeSinceStartup;
+                if (!supplyUnlock)
+                {
+                    secCountDown--;
+                    if (secCountDown <= 0)
+                    {
+                        secCountDown = 0;
+                        supplyUnlock = true;
+                    }
+                }
+                checkMedalQualification();
+            }
+            secText.text = "" + secCountDown;
+            displayUnlockedMedal();
+        }
     }
 
     public virtual void initTutorial()
@@ -472,6 +671,52 @@ public partial class Control : MonoBehaviour
 
         writer.Flush();
         writer.Close();
+    }
+
+    public virtual void loadPlayerDetails()
+    {
+        // The lines are read in the order savePlayerDetails writes them.
+        StreamReader reader = File.OpenText(Application.persistentDataPath + "/player1.txt");
+        string lines = reader.ReadToEnd();
+        reader.Close();
+        String[] playerData = lines.Split('\n');
+
+        player_name = playerData[0];
+        player_exp = int.Parse(playerData[1]);
+        player_ap = int.Parse(playerData[2]);
+        player_cash = int.Parse(playerData[3]);
+        player_base_health = int.Parse(playerData[4]);
+        player_base_retry = int.Parse(playerData[5]);
+        player_base_def = int.Parse(playerData[6]);
+        player_base_movement = int.Parse(playerData[7]);
+        player_base_supply = int.Parse(playerData[8]);
+        player_base_bonus = int.Parse(playerData[9]);
+        for (int a = 0; a < 6; a++)
+            player_ap_slot[a] = int.Parse(playerData[10 + a]);
+        player_cleared_level = int.Parse(playerData[16]);
+        player_medals = playerData[17];
+        // "0,3,9," splits into "0", "3", "9", "", so the last piece is skipped.
+        String[] medalList = player_medals.Split(',');
+        for (int a = 0; a < medalList.Length - 1; a++)
+            medalUnlocked[int.Parse(medalList[a])] = true;
+        player_kills = int.Parse(playerData[18]);
+        player_time_spent = int.Parse(playerData[19]);
+
+        // Health, defence, movement, supply time and cash bonus add 10 per AP point, lives add 1.
+        playerInfo.setHealth(player_base_health + 10 * player_ap_slot[0]);
+        playerInfo.setLife(player_base_retry + player_ap_slot[1]);
+        playerInfo.setDefense(player_base_def + 10 * player_ap_slot[2]);
+        movePercentage = player_base_movement + 10 * player_ap_slot[3];
+        secCountDown = player_base_supply + 10 * player_ap_slot[4];
+        playerInfo.setCashBonus(player_base_bonus + 10 * player_ap_slot[5]);
+
+        // getLvl only works when exp differs from player_previous_ex, and grants AP for the
+        // thresholds that value had not reached. One above the saved exp makes this first call
+        // fill the level, exp, cash and mission texts without granting AP again for levels
+        // reached in earlier stages; afterwards player_previous_ex holds the saved exp.
+        player_previous_ex = player_exp + 1;
+        getLvl(player_exp);
+        secText.text = "" + secCountDown;
     }
 
     /// <summary>
@@ -835,6 +1080,9 @@ public partial class Control : MonoBehaviour
 
         for (int i = 0; i < MapTiles.obstacleInfo.Length; i++)
         {
+            // An obstacle shot down, or dropped when no free place was found, is destroyed and no
+            // longer blocks, though its entry and last rect stay in the array.
+            if (MapTiles.obstacleInfo[i] == null) continue;
             tempWallInfo = new Rect(MapTiles.obstacleInfo[i].rect.left + moveX, MapTiles.obstacleInfo[i].rect.top + moveY, MapTiles.obstacleInfo[i].rect.width, MapTiles.obstacleInfo[i].rect.height);
             if (tempWallInfo.Contains(myPos))
             {

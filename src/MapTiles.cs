@@ -147,6 +147,8 @@ public class MapTiles : MonoBehaviour {
 			// 1280 gives 409.
 			tileScale = 256*Constants.screenWidth/800;
 			createMap();
+			// Obstacles are spread over the whole map, so they need its size and tileScale.
+			createObstacles();
 			System.GC.Collect();
 		}
 	}

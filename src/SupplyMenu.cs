@@ -6,7 +6,7 @@ public partial class SupplyMenu : MonoBehaviour
 {
 	/// <summary>
 	/// Only the first Initialize call looks up and lays out every element; later calls only
-	/// collapse the three sliding panels again.
+	/// collapse the three sliding panels again and refresh the hero's details.
 	/// </summary>
 	public bool firstTime = true;
 	
@@ -61,6 +61,8 @@ public partial class SupplyMenu : MonoBehaviour
 	
 	public int[] tempAPSlot;
 	public int[] tempAddedValue;
+	
+	public int[] weaponList;
 	
 	public PermanentVariable permanentVariable;
 
@@ -157,7 +159,11 @@ public partial class SupplyMenu : MonoBehaviour
 			
 		}
 		else
+		{
 			initialize2();
+			// Health, lives and cash have changed since the last opening.
+			loadPlayerDetails();
+		}
 		
 		updateWeaponList();
 		resetMenu();
@@ -485,6 +491,90 @@ public partial class SupplyMenu : MonoBehaviour
 		
 		infoValue[0].text = "" + lvl;
 		infoValue[1].text = "" + exp2 + "/" + exp3;
+	}
+	
+	/// <summary>
+	/// Guns 1 to 3 show their ammo in info values 11 to 13, and a refill costs the gun's
+	/// ammoPrice for every missing round, shown in price texts 2 to 4. Price text 1, under the
+	/// recover button, costs one credit for every missing health point.
+	/// </summary>
+	public virtual void updateWeaponList ()
+	{
+		var x = 0;
+		
+		weaponList = permanentVariable.weaponManager.getPlayerEquippedWeapon();
+		
+		for (x = 0; x < 3; x++)
+		{
+			infoValue[10 + x].text = "" + Control.weapons[x].ammoLeft + "/" + Control.weapons[x].ammo;
+			prices[x + 1] = (Control.weapons[x].ammo - Control.weapons[x].ammoLeft) * permanentVariable.weaponManager.weapon[weaponList[x]].ammoPrice;
+			priceText[x + 1].text = "" + prices[x + 1] + "cr";
+		}
+		
+		prices[0] = Control.playerInfo.maxHealth - Control.playerInfo.health;
+		priceText[0].text = "" + prices[0] + "cr";
+	}
+	
+	/// <summary>
+	/// Runs only while Control has the supply menu open. The recover and refill buttons answer
+	/// once the opening animation has shown them, and a price above the cash does nothing.
+	/// </summary>
+	public virtual void Update ()
+	{
+		var x = 0;
+		
+		if (Control.supplyMenu)
+		{
+			updateAnimatedUI();
+			
+			foreach (Touch touch in Input.touches)
+			{
+				if (touch.phase == TouchPhase.Began)
+				{
+					if (recoverButton.enabled && recoverButton.pixelInset.Contains(touch.position))
+					{
+						if (prices[0] <= Control.player_cash)
+						{
+							Control.player_cash -= prices[0];
+							Control.playerInfo.health = Control.playerInfo.maxHealth;
+							Control.playerInfo.updateHealthBar();
+							loadPlayerDetails();
+							updateWeaponList();
+						}
+					}
+					
+					for (x = 0; x < weaponButton.Length; x++)
+					{
+						if (weaponButton[x].enabled && weaponButton[x].pixelInset.Contains(touch.position))
+						{
+							if (prices[x + 1] <= Control.player_cash)
+							{
+								Control.player_cash -= prices[x + 1];
+								Control.weapons[x].ammoLeft = Control.weapons[x].ammo;
+								// The HUD shows the ammo of the gun in hand.
+								if (Control.playerInfo.weapon == Control.weapons[x])
+									Control.playerInfo.weaponAmmo.text = "" + Control.weapons[x].ammoLeft;
+								soundPlayer.play("RELOAD_SOUND", false);
+								loadPlayerDetails();
+								updateWeaponList();
+							}
+						}
+					}
+				}
+				
+				// The back button closes the menu when the finger lifts, so that touch does not
+				// reach the right stick under it once the stage runs again. The supply countdown
+				// starts again.
+				if (touch.phase == TouchPhase.Ended && button.enabled && button.pixelInset.Contains(touch.position))
+				{
+					disableAllUI();
+					Control.supplyMenu = false;
+					Control.pauseGame = false;
+					Control.supplyUnlock = false;
+					Control.secCountDown = Control.player_base_supply + 10 * Control.player_ap_slot[4];
+				}
+			}
+		}
 	}
 	
 	public virtual void loadScreen (int screen)
