@@ -6,21 +6,8 @@ using Xunit;
 
 // The hero, the enemies, the weapons' shots, the obstacles and the effects on stage 1 (scene 11),
 // built from the host's prefabs and run frame by frame.
-public class ActorTests : IDisposable
+public class ActorTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "actortests-" + Guid.NewGuid().ToString("N"));
-	readonly StringWriter output = new StringWriter();
-
-	public ActorTests()
-	{
-		Directory.CreateDirectory(folder);
-	}
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
-	}
-
 	// Stage 1 with the default player file but for some lines (1 exp, 5 base lives, 6 base defence,
 	// 9 base cash bonus) and, if given, the weapon ids for the three gun slots. A new player (0 exp)
 	// gets the tutorial, which holds the stage before its start: no enemy comes of itself, so each test
@@ -35,7 +22,7 @@ public class ActorTests : IDisposable
 		lines[9] = bonus.ToString();
 		File.WriteAllText(Path.Combine(folder, "player1.txt"), string.Join("\n", lines));
 		Host.Start(folder);
-		PermanentVariable permanent = GameObject.Find("PermanentVariable").GetComponent<PermanentVariable>();
+		PermanentVariable permanent = Permanent();
 		permanent.currentStage = 1;
 		ShopWeapon[] weapons = permanent.weaponManager.weapon;
 		for (int slot = 0; slot < guns.Length; slot++)
@@ -46,8 +33,7 @@ public class ActorTests : IDisposable
 		}
 		Engine.LoadScene(11);
 		Frames(20);
-		foreach (Obstacle obstacle in MapTiles.obstacleInfo.Where(o => o != null))
-			obstacle.placeOnMap(new Vector2(5000, 5000));
+		ClearObstacles();
 	}
 
 	static void Frames(int n)

@@ -5,20 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // The start (scene 0): the save written from the defaults, the one PermanentVariable, and the way in.
-public class MainMenuTests : IDisposable
+public class MainMenuTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "mainmenutests-" + Guid.NewGuid().ToString("N"));
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
-	}
-
-	static PermanentVariable Permanent()
-	{
-		return GameObject.Find("PermanentVariable").GetComponent<PermanentVariable>();
-	}
-
 	[Fact]
 	public void FirstStartWritesTheSaveAndTapsIntoTheStageMenu()
 	{

@@ -4,19 +4,11 @@ using UnityEngine;
 using Xunit;
 
 // The settings (5), medals (6) and credits (8) screens, run through the host's scenes.
-public class MenuTests : IDisposable
+public class MenuTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "menutests-" + Guid.NewGuid().ToString("N"));
-
 	public MenuTests()
 	{
-		Directory.CreateDirectory(folder);
 		Host.Start(folder);
-	}
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
 	}
 
 	// Loads the scene as the main menu's button does, and runs its first frame.
@@ -33,20 +25,6 @@ public class MenuTests : IDisposable
 		foreach (string line in lines)
 			Host.Command(line, output);
 		return output.ToString();
-	}
-
-	string Save(string name) { return File.ReadAllText(Path.Combine(folder, name)); }
-
-	void SetLine(string name, int index, string value)
-	{
-		string[] lines = Save(name).Split('\n');
-		lines[index] = value;
-		File.WriteAllText(Path.Combine(folder, name), string.Join("\n", lines));
-	}
-
-	static PermanentVariable Permanent()
-	{
-		return GameObject.Find("PermanentVariable").GetComponent<PermanentVariable>();
 	}
 
 	[Fact]

@@ -4,19 +4,11 @@ using UnityEngine;
 using Xunit;
 
 // The equip menu (3) and the shop (4), run through the host's scenes.
-public class ShopTests : IDisposable
+public class ShopTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "shoptests-" + Guid.NewGuid().ToString("N"));
-
 	public ShopTests()
 	{
-		Directory.CreateDirectory(folder);
 		Host.Start(folder);
-	}
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
 	}
 
 	// The equip menu as the stage menu's equip button opens it, once it has opened.
@@ -45,15 +37,6 @@ public class ShopTests : IDisposable
 				Host.Command("wait 6", output);
 		}
 		return output.ToString();
-	}
-
-	string Save(string name) { return File.ReadAllText(Path.Combine(folder, name)); }
-
-	void SetLine(string name, int index, string value)
-	{
-		string[] lines = Save(name).Split('\n');
-		lines[index] = value;
-		File.WriteAllText(Path.Combine(folder, name), string.Join("\n", lines));
 	}
 
 	// The weapon.txt fields of a weapon by name.

@@ -4,21 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // The stage menu (scene 1), the lost (10) and won (9) screens, driven through the host's commands.
-public class StageMenuTests : IDisposable
+public class StageMenuTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "stagemenu-" + Guid.NewGuid().ToString("N"));
-	readonly StringWriter output = new StringWriter();
-
-	public StageMenuTests()
-	{
-		Directory.CreateDirectory(folder);
-	}
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
-	}
-
 	// A save made from the default player file with line 16 (highest cleared stage) changed,
 	// then the host started on it.
 	void StartWithClearedStage(int cleared)
@@ -27,23 +14,6 @@ public class StageMenuTests : IDisposable
 		lines[16] = cleared.ToString();
 		File.WriteAllText(Path.Combine(folder, "player1.txt"), string.Join("\n", lines));
 		Host.Start(folder);
-	}
-
-	void Run(string command)
-	{
-		Assert.True(Host.Command(command, output));
-	}
-
-	// A tap in the middle of the named GUITexture as it is now.
-	void TapOn(string name)
-	{
-		Rect r = ((GUITexture)GameObject.Find(name).GetComponent(typeof(GUITexture))).pixelInset;
-		Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
-	}
-
-	static PermanentVariable Permanent()
-	{
-		return (PermanentVariable)GameObject.Find("PermanentVariable").GetComponent("PermanentVariable");
 	}
 
 	static StageMenu Menu()

@@ -6,21 +6,8 @@ using Xunit;
 
 // A stage (scene 11, stage 1) played through the host's commands: the sticks, the switch, the pause
 // and supply menus, the tutorial and the end of the stage.
-public class StageTests : IDisposable
+public class StageTests : SaveFolderTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "stagetests-" + Guid.NewGuid().ToString("N"));
-	readonly StringWriter output = new StringWriter();
-
-	public StageTests()
-	{
-		Directory.CreateDirectory(folder);
-	}
-
-	public void Dispose()
-	{
-		Directory.Delete(folder, true);
-	}
-
 	// The default player file with some lines changed (1 exp: 0 shows the tutorial, 5 base lives,
 	// 8 base supply seconds, 10-15 the AP points of the six stats), then the host started on it and stage 1 loaded the way
 	// the stage menu does, through the loading scene.
@@ -46,31 +33,9 @@ public class StageTests : IDisposable
 		Assert.True(Control.gameStart);
 	}
 
-	void Run(string command)
-	{
-		Assert.True(Host.Command(command, output));
-	}
-
-	// A tap in the middle of the named GUITexture as it is now.
-	void TapOn(string name)
-	{
-		Rect r = Texture(name).pixelInset;
-		Run("tap " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
-	}
-
-	static GUITexture Texture(string name)
-	{
-		return GameObject.Find(name).GetComponent<GUITexture>();
-	}
-
 	static GUIText Text(string name)
 	{
 		return GameObject.Find(name).GetComponent<GUIText>();
-	}
-
-	static PermanentVariable Permanent()
-	{
-		return GameObject.Find("PermanentVariable").GetComponent<PermanentVariable>();
 	}
 
 	static GameObject Hero()
@@ -78,16 +43,9 @@ public class StageTests : IDisposable
 		return GameObject.Find("Hero");
 	}
 
-	string[] Save(string name)
+	new string[] Save(string name)
 	{
 		return File.ReadAllText(Path.Combine(folder, name)).Split('\n');
-	}
-
-	// Every obstacle moved far off the map: bullets stop at obstacles, enemies walk through them.
-	static void ClearObstacles()
-	{
-		foreach (Obstacle obstacle in MapTiles.obstacleInfo.Where(o => o != null))
-			obstacle.placeOnMap(new Vector2(5000, 5000));
 	}
 
 	// A finger on the stick whose centre is (cx, 111), 60 pixels toward the angle, for some frames.
