@@ -75,7 +75,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type);
-			Serialization.FillArrays(c);
+			Serialization.FillDefaults(c);
 			return Attach(c);
 		}
 		public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
@@ -119,7 +119,7 @@ namespace UnityEngine
 		{
 			var copy = (Component)Serialization.CopyFields(this, Activator.CreateInstance(GetType()));
 			copy.gameObject = go;
-			Serialization.FillArrays(copy);
+			Serialization.FillDefaults(copy);
 			return copy;
 		}
 	}
@@ -164,7 +164,7 @@ namespace UnityEngine
 		// As Unity's loading of saved values does: a null public string field becomes "", and null
 		// elements of an array field of a [Serializable] class with a parameterless constructor get a
 		// new instance.
-		internal static void FillArrays(object target)
+		internal static void FillDefaults(object target)
 		{
 			foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
