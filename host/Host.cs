@@ -1,5 +1,5 @@
 // The host's part of the Unity player: the save folder, the frames, and the typed commands turned
-// into touches and keys (see DESIGN.md "The host").
+// into touches and keys (see README.md "Start").
 using System;
 using System.Globalization;
 using System.IO;

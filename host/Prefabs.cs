@@ -1,4 +1,4 @@
-// The prefabs the scripts load with Resources.Load (DESIGN.md "Prefabs"), each with the components
+// The prefabs the scripts load with Resources.Load, each with the components
 // that the scripts expect to find on it. localScale is in pixels of the 800x480 layout, as
 // Player.updateScale and Obstacle.updateScale read it. The enemy and weapon prefabs are named by the
 // data files under the build output's Resources folder.

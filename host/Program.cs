@@ -1,4 +1,4 @@
-// The start: stands in for the Unity player (see DESIGN.md "The host"). Usage:
+// The start: stands in for the Unity player (see README.md "Start"). Usage:
 // dotnet run --project host [-- SAVE_FOLDER], then one command a line on standard input.
 using System;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The scenes 0-15 as the Unity project held them (DESIGN.md "Scenes"): a "Main Camera" with an
+// The scenes 0-15 as the Unity project held them (README.md "Start"): a "Main Camera" with an
 // AudioSource and the scene's scripts, and a blank GUITexture or GUIText object for every name the
 // scripts look up with GameObject.Find. "name*N" stands for name1 ... nameN.
 using System;
