@@ -200,24 +200,24 @@ public class Bullet : MonoBehaviour {
 		float radian1;
 		float radian2;
 
-		// Angles are wrapped with 6, not 2π, so a turn comes out near 0.28 rad short; radian1 is
-		// the counter-clockwise gap and radian2 the clockwise gap in that range.
+		// Negative angles are wrapped by 2π; radian1 is the counter-clockwise gap and radian2 the
+		// clockwise gap.
 		if(!(thisRadian >= 0)){
-			thisRadian = 6 +thisRadian;
+			thisRadian = Mathf.PI*2 +thisRadian;
 		}
 		
 		if(!(targetRadian >= 0)){
-			targetRadian = 6 +targetRadian;
+			targetRadian = Mathf.PI*2 +targetRadian;
 		}
 
-		if(targetRadian < thisRadian || !(targetRadian < 6)){
-			radian1 = targetRadian + 6 - thisRadian;
+		if(targetRadian < thisRadian || !(targetRadian < Mathf.PI*2)){
+			radian1 = targetRadian + Mathf.PI*2 - thisRadian;
 		}else{
 			radian1 = targetRadian - thisRadian;
 		}
 
 		if(targetRadian < 0 || !(targetRadian <= thisRadian)){
-			radian2 = thisRadian + 6 - targetRadian;
+			radian2 = thisRadian + Mathf.PI*2 - targetRadian;
 		}else{
 			radian2 = thisRadian - targetRadian;
 		}

@@ -356,9 +356,7 @@ public partial class Control : MonoBehaviour
 
                     float moveX = Mathf.Cos(radian) * moveSpd * movePercentage / 100 * Time.deltaTime;
                     float moveY = Mathf.Sin(radian) * moveSpd * movePercentage / 100 * Time.deltaTime;
-                    // Scrolling the map by (moveX, moveY) moves the obstacles the other way, so
-                    // they are tested shifted by the opposite of the move.
-                    if (!collideObstacle(-moveX, -moveY))
+                    if (!collideObstacle(moveX, moveY))
                         tileMap.updateMove(moveX, moveY);
                     playerInfo.changeSprite(radian);
                     playerInfo.playAnim(true);
@@ -658,10 +656,11 @@ public partial class Control : MonoBehaviour
         writer.WriteLine(player_kills);
 
         DateTime nowTime = DateTime.Now;
-        // Time is measured as seconds since midnight, so a session that crosses midnight gives a
-        // negative timeSpent and reduces the total.
+        // Time is measured as seconds since midnight; a session that crosses midnight gets the
+        // day added back.
         int nowTimeInSeconds = nowTime.Hour * 60 * 60 + nowTime.Minute * 60 + nowTime.Second;
         int timeSpent = nowTimeInSeconds - permanentVariable.startTime;
+        if (timeSpent < 0) timeSpent += 24 * 60 * 60;
         // The start mark is reset to now, so the next save only adds the time since this one.
         permanentVariable.startTime = nowTimeInSeconds;
         player_time_spent += timeSpent;
@@ -801,6 +800,7 @@ public partial class Control : MonoBehaviour
         DateTime nowTime = DateTime.Now;
         int nowTimeInSeconds = nowTime.Hour * 60 * 60 + nowTime.Minute * 60 + nowTime.Second;
         int timeSpent = nowTimeInSeconds - permanentVariable.startTime;
+        if (timeSpent < 0) timeSpent += 24 * 60 * 60;
 
         for (int i = 0; i < this.medalUnlocked.Length; i++)
         {
@@ -1070,8 +1070,9 @@ public partial class Control : MonoBehaviour
 
 
     /// <summary>
-    /// The obstacle rects are shifted by the proposed move and then tested against the current
-    /// position. This has the same effect as testing the moved position against fixed obstacles.
+    /// The obstacle rects are shifted against the proposed move, as the map scroll shifts them, and
+    /// then tested against the current position. This has the same effect as testing the moved
+    /// position against fixed obstacles.
     /// </summary>
     public virtual bool collideObstacle(float moveX, float moveY)
     {
@@ -1083,7 +1084,7 @@ public partial class Control : MonoBehaviour
             // An obstacle shot down, or dropped when no free place was found, is destroyed and no
             // longer blocks, though its entry and last rect stay in the array.
             if (MapTiles.obstacleInfo[i] == null) continue;
-            tempWallInfo = new Rect(MapTiles.obstacleInfo[i].rect.left + moveX, MapTiles.obstacleInfo[i].rect.top + moveY, MapTiles.obstacleInfo[i].rect.width, MapTiles.obstacleInfo[i].rect.height);
+            tempWallInfo = new Rect(MapTiles.obstacleInfo[i].rect.left - moveX, MapTiles.obstacleInfo[i].rect.top - moveY, MapTiles.obstacleInfo[i].rect.width, MapTiles.obstacleInfo[i].rect.height);
             if (tempWallInfo.Contains(myPos))
             {
                 return true;

@@ -56,9 +56,8 @@ public class CreditsMenu : MonoBehaviour {
 				permanentVariable = (PermanentVariable)obj.GetComponent("PermanentVariable");
 			
 			soundPlayer = new SoundPlayer(audio);
-			// Assumes a PermanentVariable object exists; the null check above only guards the
-			// lookup.
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			// Without a PermanentVariable object, sound is on.
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 		}

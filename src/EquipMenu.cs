@@ -186,7 +186,7 @@ public partial class EquipMenu : MonoBehaviour {
 			}
 
 			soundPlayer = new SoundPlayer(this.audio);
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 		}
@@ -462,6 +462,8 @@ public partial class EquipMenu : MonoBehaviour {
 		System.DateTime systemTime = System.DateTime.Now;
 		int currentSecond = systemTime.Hour*60*60+systemTime.Minute*60+systemTime.Second;
 		int timeDifference = currentSecond-permanentVariable.startTime;
+		if(timeDifference < 0)
+			timeDifference += 24*60*60;
 		permanentVariable.startTime = currentSecond;
 		player_time_spent += timeDifference;
 		// Play time is clamped to 9999999 seconds.
@@ -604,6 +606,8 @@ public partial class EquipMenu : MonoBehaviour {
 		System.DateTime systemTime = System.DateTime.Now;
 		int currentSecond = systemTime.Hour*60*60+systemTime.Minute*60+systemTime.Second;
 		int timeDifference = currentSecond-permanentVariable.startTime;
+		if(timeDifference < 0)
+			timeDifference += 24*60*60;
 		int i;
 		for(i=6 ; i<=8 ; i++)
 		{

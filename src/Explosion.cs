@@ -34,7 +34,8 @@ public class Explosion : MonoBehaviour {
 				else
 				{
 					Player player = (Player)gameObject.GetComponent("Player");
-					player.OnDamage(damage);
+					if(player != null)
+						player.OnDamage(damage);
 				}	
 			}
 		}

@@ -97,6 +97,7 @@ public class Grenade : MonoBehaviour {
 		setLinePosition(1, new Vector3(tailPosition.x, tailPosition.y, -1));
 
 		this.radian = radian;
+		this.speed = speed;
 		
 		headSpeedX = Mathf.Cos(radian) * speed;
 		headSpeedY = Mathf.Sin(radian) * speed;
@@ -147,7 +148,7 @@ public class Grenade : MonoBehaviour {
 	
 	/// <summary>
 	/// Objects tagged "player" and anything named "melee" are ignored. Other objects not tagged
-	/// "obstacle" are read as Player.
+	/// "obstacle" are hurt when they carry a Player.
 	/// </summary>
 	public virtual void OnCollisionEnter ( Collision collision ) {
 		
@@ -163,7 +164,8 @@ public class Grenade : MonoBehaviour {
 				else {
 					
 					var player = (Player)obj.GetComponent("Player");
-					player.OnDamage(damage);
+					if ( player != null )
+						player.OnDamage(damage);
 					
 				}
 		

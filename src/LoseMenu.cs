@@ -62,8 +62,8 @@ public class LoseMenu : MonoBehaviour {
 				permanentVariable = (PermanentVariable)Variable.GetComponent("PermanentVariable");
 			
 			soundPlayer = new SoundPlayer(audio);
-			// Needs the PermanentVariable object found just above.
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			// Without the PermanentVariable object, sound is on.
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			
 	    	soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 			

@@ -117,7 +117,7 @@ public partial class MedalMenu : MonoBehaviour
 			if (permanentVariableObj != null)
 				permanentVariable = (PermanentVariable) permanentVariableObj.GetComponent("PermanentVariable");
 			soundPlayer = new SoundPlayer(audio);
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 		}
 	}
@@ -307,14 +307,18 @@ public partial class MedalMenu : MonoBehaviour
 		// Seconds since local midnight; 01:02:03 gives 3723.
 		int ePM_time = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
 		int time_diff = ePM_time - permanentVariable.startTime;
+		if (time_diff < 0)
+			time_diff += 24 * 60 * 60;
 		// Moving startTime to now keeps the same interval from being added again on the next save.
 		permanentVariable.startTime = ePM_time;
 		player_time_spent += time_diff;
 		if (player_time_spent > 9999999)
 			player_time_spent = 9999999;
 		playerData[19] = RuntimeServices.op_Addition(String.Empty, player_time_spent);
-		for (int jj = 0; jj < playerData.Length; jj++)
+		// The last piece follows the file's last newline, so it is written without one.
+		for (int jj = 0; jj < playerData.Length - 1; jj++)
 			sw.WriteLine(playerData[jj]);
+		sw.Write(playerData[playerData.Length - 1]);
 		sw.Flush();
 		sw.Close();
 	}
@@ -358,6 +362,8 @@ public partial class MedalMenu : MonoBehaviour
 		System.DateTime dateTime = System.DateTime.Now;
 		int ePM_time = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
 		int time_diff = ePM_time - permanentVariable.startTime;
+		if (time_diff < 0)
+			time_diff += 24 * 60 * 60;
 		for (ii = 6; ii <= 8; ii++)
 		{
 			if (!medalUnlocked[ii])

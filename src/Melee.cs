@@ -53,8 +53,8 @@ public class Melee : MonoBehaviour
 		GameObject target = collision.gameObject;
 		if (target != null)
 		{
-			// Hits on "player"-tagged objects are ignored; any tag other than "obstacle" is
-			// expected to carry a Player component.
+			// Hits on "player"-tagged objects are ignored; other objects not tagged "obstacle" are
+			// hurt when they carry a Player component.
 			if (!target.tag.Equals("player"))
 			{
 				if (target.tag.Equals("obstacle"))
@@ -65,7 +65,8 @@ public class Melee : MonoBehaviour
 				else
 				{
 					Player player = (Player) target.GetComponent("Player");
-					player.OnDamage(damage);
+					if (player != null)
+						player.OnDamage(damage);
 				}
 			}
 		}

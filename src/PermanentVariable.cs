@@ -32,9 +32,12 @@ public class PermanentVariable : MonoBehaviour
 		startTime = (time.Hour * 60 * 60) + (time.Minute * 60) + time.Second;
 		musicVolumn = true;
 		soundVolumn = true;
-		// Weapons load first and read weapon.txt from persistent storage, which throws if the file
-		// does not exist.
-		loadWeapons ();
+		// Weapons load first and read weapon.txt from persistent storage; on a first launch the
+		// defaults are written there first.
+		if (File.Exists(Application.persistentDataPath + "/weapon.txt"))
+			loadWeapons ();
+		else
+			resetWeaponData ();
 		loadEnemyData ();
 		loadStageEnemy ();
 	}
@@ -52,7 +55,7 @@ public class PermanentVariable : MonoBehaviour
 		string[] details = null;
 		enemyData = new EnemyData[rawdata.Length - 1];
 		for (int i = 0; i < rawdata.Length - 1; i++) {
-			// A blank line leaves its enemyData slot null, so getEnemyIndexById would throw on it.
+			// A blank line leaves its enemyData slot null, which getEnemyIndexById skips.
 			if(!rawdata[i].Trim().ToString().Equals(string.Empty))
 			{
 				details = rawdata[i].Split(new char[] {","[0]});
@@ -80,7 +83,7 @@ public class PermanentVariable : MonoBehaviour
 	{
 		for( int i=0; i<enemyData.Length; i++ )
 		{
-			if(enemyData[i].id == id){
+			if(enemyData[i] != null && enemyData[i].id == id){
 				return i;
 			}
 		}

@@ -408,6 +408,8 @@ public partial class Player : MonoBehaviour
 		
 		if (!isAI)
 		{
+			// The hero follows playerToMove, not the map scroll.
+			posOnMap = new Vector2(MapTiles.playerToMoveX, MapTiles.playerToMoveY);
 			// A reset refills ammo for all three weapon slots.
 			for (int i = 0; i < 3; i++)
 				Control.weapons[i].ammoLeft = Control.weapons[i].ammo;

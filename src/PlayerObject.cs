@@ -6,7 +6,7 @@ using UnityEngine;
 [System.Serializable]
 public class PlayerObject
 {
-    public object prefab;
+    public GameObject prefab;
     public string name;
     public int health;
     public int damage;

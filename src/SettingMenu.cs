@@ -59,9 +59,8 @@ public partial class SettingMenu : MonoBehaviour  {
 
 			//load sounds
 			soundPlayer = new SoundPlayer(audio);
-			// permanentVariable is only assigned when the object was found, so without it this
-			// line throws.
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			// permanentVariable is only assigned when the object was found; without it, sound is on.
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 
 			resetEnabled = true;

@@ -168,9 +168,8 @@ public partial class StageMenu : MonoBehaviour {
                 }
             }
             soundPlayer = new SoundPlayer(audio);
-            // permanentVariable is read here regardless, so it must already exist when the
-            // PermanentVariable object is absent.
-            soundPlayer.setSound(permanentVariable.soundVolumn);
+            // Without a PermanentVariable object, sound is on.
+            soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 
             soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
         }
@@ -259,7 +258,7 @@ public partial class StageMenu : MonoBehaviour {
 			
 			// Planets start at screen centre with zero size and fly out to planetPos in
 			// updateAnimatedUI.
-			planets[i] = updateUIPosition(Constants.screenWidth/2-planetWidth/2, Constants.screenHeight/2-planetHeight/2, 0, 0, "planet" + (i + 1));
+			planets[i] = updateUIPosition(400-102/2, 240-109/2, 0, 0, "planet" + (i + 1));
 
             // A random starting phase of 0..8 and direction of +1 or -1 keeps the planets from
             // bobbing in step.
@@ -538,7 +537,7 @@ public partial class StageMenu : MonoBehaviour {
 				// pixels per second.
 				if (planetMove[i,0] > 8)
 				{
-					planetMove[i,0] = 7;
+					planetMove[i,0] = 8;
 					planetMove[i,1] = -1;
 				}
 				

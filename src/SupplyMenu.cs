@@ -154,7 +154,7 @@ public partial class SupplyMenu : MonoBehaviour
 				permanentVariable = (PermanentVariable) permanent.GetComponent("PermanentVariable");
 			
 			soundPlayer = new SoundPlayer(this.audio);
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
 			soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 			
 		}

@@ -339,14 +339,17 @@ public partial class ShopMenu : MonoBehaviour {
 		// next save counts only the time after this one.
 		int totalSecond = time.Hour*3600+time.Minute*60+time.Second;
 		int timeSpent = totalSecond - permanentVariable.startTime;
+		if(timeSpent < 0) timeSpent += 24*3600;
 		permanentVariable.startTime = totalSecond;
 		player_time_spent += timeSpent;
 		// Caps the stored play time at 9999999 seconds.
 		if(player_time_spent > 9999999)player_time_spent = 9999999;
 		playerData[19] = ""+player_time_spent;
 		
-		for(i = 0; i < playerData.Length; i++)
+		// The last piece follows the file's last newline, so it is written without one.
+		for(i = 0; i < playerData.Length-1; i++)
         	stream.WriteLine(playerData[i]);
+		stream.Write(playerData[playerData.Length-1]);
         
         stream.Flush();
         stream.Close();
@@ -380,6 +383,7 @@ public partial class ShopMenu : MonoBehaviour {
 		int totalSecond = time.Hour*3600+time.Minute*60+time.Second;
 		// Adds the time not yet saved, so play-time medals can unlock mid-session.
 		int timeSpent = totalSecond - permanentVariable.startTime;
+		if(timeSpent < 0) timeSpent += 24*3600;
 		
 		// Medals 6 to 8 unlock at 1, 12 and 24 hours of play (3600, 43200 and 86400 s). Medals 12
 		// to 23 unlock at 10, 50 and 100 percent of weapons owned in categories 0 to 3, three

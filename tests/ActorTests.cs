@@ -128,6 +128,19 @@ public class ActorTests : SaveFolderTest
 	}
 
 	[Fact]
+	public void HeroResetAfterTheMapScrolled_StaysWhereItIsPut()
+	{
+		StartStage();
+		Hero().GetComponent<Control>().tileMap.updateMove(30, 0);
+		Frames(1);
+		Assert.Equal(30, MapTiles.mapMoveX);
+
+		Hero().resetPlayer(new Vector3(10, 20, 10));
+		Frames(1);
+		Assert.Equal(new Vector3(10, 20, 10), Hero().transform.position);
+	}
+
+	[Fact]
 	public void ObstacleRect_IsItsSpriteOnTheMap_SoCollideObstacleBlocksTheHeroInsideIt()
 	{
 		StartStage();
@@ -138,15 +151,15 @@ public class ActorTests : SaveFolderTest
 		wall.placeOnMap(new Vector2(100, 20));
 		Assert.Equal(new Rect(100 - size.x / 2, 20 - size.y / 2, size.x, size.y), wall.rect);
 		// A move of 30 to the right still leaves the hero (at 0,0) outside; 40 takes him in.
-		Assert.False(control.collideObstacle(-30, 0));
-		Assert.True(control.collideObstacle(-40, 0));
+		Assert.False(control.collideObstacle(30, 0));
+		Assert.True(control.collideObstacle(40, 0));
 
 		// Scrolling the map 30 to the right moves the obstacle and its rect 30 to the left.
 		control.tileMap.updateMove(30, 0);
 		Frames(1);
 		Assert.Equal(30, MapTiles.mapMoveX);
 		Assert.Equal(100 - 30 - size.x / 2, wall.rect.x);
-		Assert.True(control.collideObstacle(-10, 0));
+		Assert.True(control.collideObstacle(10, 0));
 	}
 
 	[Fact]
@@ -234,6 +247,12 @@ public class ActorTests : SaveFolderTest
 		Frames(60);
 		Assert.True(zombie.health < 1000);
 		Assert.Equal(0, (1000 - zombie.health) % damage);
+
+		// Heading down at a zombie below, a check keeps the heading on it.
+		Bullet missile = Hero().weaponBullet[0, 0].GetComponent<Bullet>();
+		missile.resetBullet(new Vector2(0, 0), -Mathf.PI / 2, Zombie(0, -200, 1).gameObject);
+		missile.adjustDirection();
+		Assert.Equal(-Mathf.PI / 2, Mathf.Atan2(missile.headSpeedY, missile.headSpeedX), 3);
 	}
 
 	[Fact]
@@ -309,6 +328,14 @@ public class ActorTests : SaveFolderTest
 		Frames(31);
 		Assert.True(hero.meleeScript.ready);
 		Assert.False(hero.meleeScript.boxCollider.enabled);
+
+		// An obstacle shot down in the frame the next strike reaches it has lost its tag already.
+		Obstacle wall = MapTiles.obstacleInfo.First(o => o != null);
+		wall.placeOnMap(new Vector2(-50, 0));
+		wall.OnDamage(100);
+		hero.performMelee(Mathf.PI);
+		Frames(1);
+		Assert.True(wall == null);
 	}
 
 	[Fact]

@@ -77,6 +77,24 @@ public class CoreTests
 	}
 
 	[Fact]
+	public void FreshInstall_PermanentVariableStartsOnTheDefaultWeapons_AndFindsEnemiesPastABlankRow()
+	{
+		Engine.Reset();
+		string folder = Directory.CreateTempSubdirectory().FullName;
+		Application.persistentDataPath = folder;
+		var permanent = new GameObject("PermanentVariable").AddComponent<PermanentVariable>();
+		Engine.Frame();
+		Assert.True(permanent.weaponManager.counter > 0);
+		Assert.True(File.Exists(folder + "/weapon.txt"));
+		Assert.Equal(0, permanent.getEnemyIndexById(1));
+
+		// A blank row of enemy.txt leaves its slot empty.
+		permanent.enemyData[0] = null;
+		Assert.Equal(1, permanent.getEnemyIndexById(2));
+		Assert.Equal(-1, permanent.getEnemyIndexById(1));
+	}
+
+	[Fact]
 	public void SavedWeaponsLoadBack()
 	{
 		Engine.Reset();

@@ -117,8 +117,26 @@ public class MenuTests : SaveFolderTest
 		Assert.Contains("text medal_desc \"" + medal[3] + "\"", shown);
 		Assert.DoesNotContain("texture medal2 ", Run("tap 250 420", "show"));
 
+		SessionOf23Hours();
 		Assert.Contains("scene 0", Run("tap 700 30", "wait 1"));
 		Assert.Equal("1,", Save("player1.txt").Split('\n')[17]);
+		Assert.True(int.Parse(Save("player1.txt").Split('\n')[19]) >= 23 * 3600);
+	}
+
+	// Opened straight, without the PermanentVariable object that scene 0 makes, a screen still
+	// starts.
+	[Theory]
+	[InlineData(1)]
+	[InlineData(5)]
+	[InlineData(8)]
+	[InlineData(10)]
+	public void ScreenWithoutThePermanentVariable_StillStarts(int scene)
+	{
+		UnityEngine.Object.Destroy(GameObject.Find("PermanentVariable"));
+		Engine.Frame();
+		Open(scene);
+		Run("wait 30");
+		Assert.Null(GameObject.Find("PermanentVariable"));
 	}
 
 	[Fact]

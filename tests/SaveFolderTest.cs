@@ -43,6 +43,12 @@ public abstract class SaveFolderTest : IDisposable
 		return GameObject.Find("PermanentVariable").GetComponent<PermanentVariable>();
 	}
 
+	// A session begun 23 hours ago, so before the last midnight unless the clock is past 23:00.
+	protected static void SessionOf23Hours()
+	{
+		Permanent().startTime = ((int)DateTime.Now.TimeOfDay.TotalSeconds + 3600) % (24 * 3600);
+	}
+
 	protected string Save(string name) { return File.ReadAllText(Path.Combine(folder, name)); }
 
 	protected void SetLine(string name, int index, string value)

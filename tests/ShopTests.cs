@@ -84,11 +84,13 @@ public class ShopTests : SaveFolderTest
 		Assert.Contains("text ap_text3 \"" + (int.Parse(player[12]) + 1) + "/25\"", shown);
 		Assert.Equal(player[12], Save("player1.txt").Split('\n')[12]);
 
-		// Close.
+		// Close, the session begun before midnight.
+		SessionOf23Hours();
 		Run("tap 600 410");
 		string[] saved = Save("player1.txt").Split('\n');
 		Assert.Equal("" + (ap - 1), saved[2]);
 		Assert.Equal("" + (int.Parse(player[12]) + 1), saved[12]);
+		Assert.True(int.Parse(saved[19]) >= int.Parse(player[19]) + 23 * 3600);
 		Assert.DoesNotContain("texture upgrade_menu ", Run("show"));
 	}
 

@@ -56,6 +56,15 @@ public class StageMenuTests : SaveFolderTest
 	}
 
 	[Fact]
+	public void PlanetsBobbingForTenCycles_StayWithinEightOfTheirPlace()
+	{
+		OpenStageMenu();
+		Run("wait 2400");
+		for (int i = 0; i < 5; i++)
+			Assert.InRange(Menu().planets[i].pixelInset.y, Menu().planetPos[i][1] - 8.5f, Menu().planetPos[i][1] + 8.5f);
+	}
+
+	[Fact]
 	public void LockedPlanetAndLockedStage_DoNothing()
 	{
 		OpenStageMenu();
