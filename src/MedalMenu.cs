@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 
 [System.Serializable]
 public class Medal
@@ -75,12 +73,12 @@ public partial class MedalMenu : MonoBehaviour
 			{
 				// Awards sit in a 3-column by 4-row grid; jj=4 is column 1, row 1, at (215, 295)
 				// before scaling.
-				awards[jj] = updateUIPosition(25 + 190 * (jj % 3), 405 - 110 * (jj / 3), 150, 38, RuntimeServices.op_Addition("award", jj + 1));
+				awards[jj] = updateUIPosition(25 + 190 * (jj % 3), 405 - 110 * (jj / 3), 150, 38, "award" + (jj + 1));
 				awards[jj].enabled = false;
-				locked[jj] = updateUIPosition(25 + 190 * (jj % 3), 405 - 110 * (jj / 3), 150, 38, RuntimeServices.op_Addition("locked", jj + 1));
+				locked[jj] = updateUIPosition(25 + 190 * (jj % 3), 405 - 110 * (jj / 3), 150, 38, "locked" + (jj + 1));
 				locked[jj].enabled = false;
-				awardTitle1[jj] = updateTextPosition(30 + 190 * (jj % 3), 390 - 110 * (jj / 3), RuntimeServices.op_Addition("title1_", jj + 1));
-				awardTitle2[jj] = updateTextPosition(30 + 190 * (jj % 3), 380 - 110 * (jj / 3), RuntimeServices.op_Addition("title2_", jj + 1));
+				awardTitle1[jj] = updateTextPosition(30 + 190 * (jj % 3), 390 - 110 * (jj / 3), "title1_" + (jj + 1));
+				awardTitle2[jj] = updateTextPosition(30 + 190 * (jj % 3), 380 - 110 * (jj / 3), "title2_" + (jj + 1));
 				awardTitle1[jj].enabled = false;
 				awardTitle2[jj].enabled = false;
 			}
@@ -165,7 +163,7 @@ public partial class MedalMenu : MonoBehaviour
 							if (awards[jj].enabled && awards[jj].pixelInset.Contains(touch.position))
 							{
 								Medal medal = medals[pageNo * 12 + jj];
-								medalTitle.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(medal.title1, " "), medal.title2);
+								medalTitle.text = medal.title1 + " " + medal.title2;
 								medalDesc.text = medal.description;
 								medalMenu2.enabled = true;
 								medalImage.enabled = true;
@@ -298,11 +296,11 @@ public partial class MedalMenu : MonoBehaviour
 	
 	public virtual void  savePlayerDetails()
 	{
-		StreamWriter sw = new StreamWriter(RuntimeServices.op_Addition(Application.persistentDataPath, "/player1.txt"));
+		StreamWriter sw = new StreamWriter(Application.persistentDataPath + "/player1.txt");
 		playerData[17] = String.Empty;
 		for (int jj = 0; jj < medalUnlocked.Length; jj++)
 			if (medalUnlocked[jj])
-				playerData[17] = RuntimeServices.op_Addition(playerData[17], RuntimeServices.op_Addition(jj, ","));
+				playerData[17] = playerData[17] + jj + ",";
 		System.DateTime dateTime = System.DateTime.Now;
 		// Seconds since local midnight; 01:02:03 gives 3723.
 		int ePM_time = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
@@ -314,7 +312,7 @@ public partial class MedalMenu : MonoBehaviour
 		player_time_spent += time_diff;
 		if (player_time_spent > 9999999)
 			player_time_spent = 9999999;
-		playerData[19] = RuntimeServices.op_Addition(String.Empty, player_time_spent);
+		playerData[19] = String.Empty + player_time_spent;
 		// The last piece follows the file's last newline, so it is written without one.
 		for (int jj = 0; jj < playerData.Length - 1; jj++)
 			sw.WriteLine(playerData[jj]);
@@ -325,7 +323,7 @@ public partial class MedalMenu : MonoBehaviour
 	
 	public virtual void  loadPlayerDetails()
 	{
-		StreamReader fileReader = File.OpenText(RuntimeServices.op_Addition(Application.persistentDataPath, "/player1.txt"));
+		StreamReader fileReader = File.OpenText(Application.persistentDataPath + "/player1.txt");
 		String fileContents = fileReader.ReadToEnd();
 		fileReader.Close();
 		playerData = fileContents.Split(new char[]{(char) '\n'});
@@ -333,8 +331,8 @@ public partial class MedalMenu : MonoBehaviour
 		String[] medalFeq = medalList.Split(new char[]{(char) ','});
 		// "6,7," splits into "6", "7", "", so the last element is skipped.
 		for (int jj = 0; jj < medalFeq.Length - 1; jj++)
-			medalUnlocked[UnityBuiltins.parseInt(medalFeq[jj])] = true;
-		player_time_spent = UnityBuiltins.parseInt(playerData[19]);
+			medalUnlocked[int.Parse(medalFeq[jj])] = true;
+		player_time_spent = int.Parse(playerData[19]);
 	}
 	
 	public virtual void  closeDescription()
@@ -407,7 +405,7 @@ public partial class MedalMenu : MonoBehaviour
 			// Shows the oldest queued medal and shifts the rest left.
 			if (unlockedMedals[0] > - 1)
 			{
-				medalUnlockText.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(medals[unlockedMedals[0]].title1, " "), medals[unlockedMedals[0]].title2), " unlocked");
+				medalUnlockText.text = medals[unlockedMedals[0]].title1 + " " + medals[unlockedMedals[0]].title2 + " unlocked";
 				for (int i = 1; i < 5; i++)
 					unlockedMedals[i - 1] = unlockedMedals[i];
 				unlockedMedals[4] = - 1;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityScript.Lang;
 
 [System.Serializable]
 public class WeaponManager 
@@ -29,38 +28,38 @@ public class WeaponManager
 			return;
 		
 		weapon[counter] = new ShopWeapon();
-		weapon[counter].id = UnityBuiltins.parseInt(weaponData[0]);
-		weapon[counter].status = UnityBuiltins.parseInt(weaponData[1]);
+		weapon[counter].id = int.Parse(weaponData[0]);
+		weapon[counter].status = int.Parse(weaponData[1]);
 		weapon[counter].weaponName = weaponData[2];
 		weapon[counter].weaponNick = weaponData[3];
 		weapon[counter].weaponCategoryText = weaponData[4];
-		weapon[counter].weaponCategory = UnityBuiltins.parseInt(weaponData[5]);
-		weapon[counter].weaponLevel = UnityBuiltins.parseInt(weaponData[6]);
-		weapon[counter].weaponType = UnityBuiltins.parseInt(weaponData[7]);
+		weapon[counter].weaponCategory = int.Parse(weaponData[5]);
+		weapon[counter].weaponLevel = int.Parse(weaponData[6]);
+		weapon[counter].weaponType = int.Parse(weaponData[7]);
 		weapon[counter].prefab = weaponData[8];
 		weapon[counter].particle = weaponData[9];
 		weapon[counter].sound = weaponData[10];
 		weapon[counter].weaponBigIcon = weaponData[11];
-		weapon[counter].weaponPrice =  UnityBuiltins.parseInt(weaponData[12]);
-		weapon[counter].ammoPrice = UnityBuiltins.parseInt(weaponData[13]);
-		weapon[counter].maxAmmo = UnityBuiltins.parseInt(weaponData[14]);
-		weapon[counter].damage = UnityBuiltins.parseInt(weaponData[15]);
-		weapon[counter].shots = UnityBuiltins.parseInt(weaponData[16]);
-		weapon[counter].reloadSpeed = UnityBuiltins.parseFloat(weaponData[17]);
-		weapon[counter].bulletSpeed = UnityBuiltins.parseInt(weaponData[18]);
-		weapon[counter].lifeTime = UnityBuiltins.parseFloat(weaponData[19]);
-		weapon[counter].weight = UnityBuiltins.parseInt(weaponData[20]);
-		weapon[counter].weaponLvl = UnityBuiltins.parseInt(weaponData[21]);
+		weapon[counter].weaponPrice =  int.Parse(weaponData[12]);
+		weapon[counter].ammoPrice = int.Parse(weaponData[13]);
+		weapon[counter].maxAmmo = int.Parse(weaponData[14]);
+		weapon[counter].damage = int.Parse(weaponData[15]);
+		weapon[counter].shots = int.Parse(weaponData[16]);
+		weapon[counter].reloadSpeed = float.Parse(weaponData[17]);
+		weapon[counter].bulletSpeed = int.Parse(weaponData[18]);
+		weapon[counter].lifeTime = float.Parse(weaponData[19]);
+		weapon[counter].weight = int.Parse(weaponData[20]);
+		weapon[counter].weaponLvl = int.Parse(weaponData[21]);
 		
-		weapon[counter].baseUpgradeCost = UnityBuiltins.parseInt(weaponData[22]);
-		weapon[counter].levelCostMultiplier = UnityBuiltins.parseFloat(weaponData[23]);
+		weapon[counter].baseUpgradeCost = int.Parse(weaponData[22]);
+		weapon[counter].levelCostMultiplier = float.Parse(weaponData[23]);
 		
 		// upgrade[level, stat]: by its getter, stat 0 is max ammo, 1 damage, 2 shots, 3 reload
 		// speed, 4 bullet speed and 5 weight.
 		weapon[counter].upgrade = new float[10,6];
 		for (var x = 0; x < 10; x++)
 			for (var y = 0; y < 6; y++)
-				weapon[counter].upgrade[x,y] = UnityBuiltins.parseFloat(weaponData[24 + (x*6) + y]);
+				weapon[counter].upgrade[x,y] = float.Parse(weaponData[24 + (x*6) + y]);
 		
 		counter++;
 	}
@@ -229,7 +228,7 @@ public class WeaponManager
 			availableWeapons = new int[temp2.Length-1];
 		
 		for (x = 0; x < counter-1; x++)
-			availableWeapons[x] = UnityBuiltins.parseInt(temp2[x]);
+			availableWeapons[x] = int.Parse(temp2[x]);
 		
 		return availableWeapons;
 	}
