@@ -64,10 +64,10 @@ public class Bullet : MonoBehaviour {
 		this.explode = explode;
 		// Head velocity scales the unit direction by speed; the tail offset points backwards by
 		// tailLength. For radian 0, speed 10 and tailLength 5: head (10,0), tail offset (-5,0).
-		headSpeedX = Mathf.Cos(radian) * (float)speed;
-		headSpeedY = Mathf.Sin(radian) * (float)speed;
-		tailSpeedX = -Mathf.Cos(radian) * (float)tailLength;
-		tailSpeedY = -Mathf.Sin(radian) * (float)tailLength;
+		headSpeedX = Mathf.Cos(radian) * speed;
+		headSpeedY = Mathf.Sin(radian) * speed;
+		tailSpeedX = -Mathf.Cos(radian) * tailLength;
+		tailSpeedY = -Mathf.Sin(radian) * tailLength;
 		// Records the map scroll at fire time so FixedUpdate can shift the bullet by later scroll
 		// deltas.
 		posOnMap = new Vector2(MapTiles.mapMoveX, MapTiles.mapMoveY);
@@ -96,10 +96,10 @@ public class Bullet : MonoBehaviour {
 		if(target != null)
 			targetInfo = (Player) target.GetComponent("Player");
 
-		headSpeedX = Mathf.Cos(radian) * (float)speed;
-		headSpeedY = Mathf.Sin(radian) * (float)speed;
-		tailSpeedX = -Mathf.Cos(radian) * (float)tailLength;
-		tailSpeedY = -Mathf.Sin(radian) * (float)tailLength;
+		headSpeedX = Mathf.Cos(radian) * speed;
+		headSpeedY = Mathf.Sin(radian) * speed;
+		tailSpeedX = -Mathf.Cos(radian) * tailLength;
+		tailSpeedY = -Mathf.Sin(radian) * tailLength;
 		posOnMap = new Vector2(MapTiles.mapMoveX, MapTiles.mapMoveY);
 
 		// Enabling line and collider makes FixedUpdate move the bullet again; bulletTime restarts
@@ -167,19 +167,16 @@ public class Bullet : MonoBehaviour {
 		explodeInfo.reset(damage);
 
 		explodeBox.transform.position = pos;
-		int explodeBoxX = 100;
 		Vector3 explodeBoxSize = explodeBox.size;
-		explodeBoxSize.x = explodeBoxX;
+		explodeBoxSize.x = 100;
 		explodeBox.size = explodeBoxSize;
 
-		int explodeBoxY = 100;
 		explodeBoxSize = explodeBox.size;
-		explodeBoxSize.y = explodeBoxY;
+		explodeBoxSize.y = 100;
 		explodeBox.size = explodeBoxSize;
 
-		int explodeBoxZ = 5;
 		explodeBoxSize = explodeBox.size;
-		explodeBoxSize.z = explodeBoxZ;
+		explodeBoxSize.z = 5;
 		explodeBox.size = explodeBoxSize;
 
 		explodeEffect = (GameObject)Instantiate(Resources.Load("Effects/pfx/GrenadeExplosion"));
@@ -237,10 +234,10 @@ public class Bullet : MonoBehaviour {
 		}
 
 		radian = thisRadian;
-		headSpeedX = Mathf.Cos(thisRadian) * (float)speed;
-		headSpeedY = Mathf.Sin(thisRadian) * (float)speed;
-		tailSpeedX = -Mathf.Cos(thisRadian) * (float)tailLength;
-		tailSpeedY = -Mathf.Sin(thisRadian) * (float)tailLength;
+		headSpeedX = Mathf.Cos(thisRadian) * speed;
+		headSpeedY = Mathf.Sin(thisRadian) * speed;
+		tailSpeedX = -Mathf.Cos(thisRadian) * tailLength;
+		tailSpeedY = -Mathf.Sin(thisRadian) * tailLength;
 	}
 
 	public virtual void FixedUpdate (){

@@ -148,19 +148,19 @@ public partial class Control : MonoBehaviour
 
             playerInfo = (Player)GetComponent("Player");
 
-            controlArea = (int)(222 * Constants.screenWidth /800);
+            controlArea = 222 * Constants.screenWidth /800;
 
             leftControlArea = new Rect(0, 0, controlArea, controlArea);
             rightControlArea = new Rect(Constants.screenWidth - controlArea, 0, controlArea, controlArea);
 
-            analogButton = (int)(69 * Constants.screenWidth / 800);
+            analogButton = 69 * Constants.screenWidth / 800;
             // Centres the stick knob inside the square control zone at the bottom corner.
-            int x = (controlArea/2) - (int)(analogButton / 2);
-            int y = (controlArea / 2) - (int)(analogButton / 2);
+            int x = (controlArea/2) - analogButton / 2;
+            int y = (controlArea / 2) - analogButton / 2;
 
             //float width, float height
             leftAnalogOriPos = new Rect(x, y, analogButton, analogButton);
-            x = Constants.screenWidth - (controlArea / 2) - (int)(analogButton / 2);
+            x = Constants.screenWidth - (controlArea / 2) - analogButton / 2;
             rightAnalogOriPos = new Rect(x, y, analogButton, analogButton);
 
             GUITexture leftcontroller = (GUITexture)GameObject.Find("ControllerL").GetComponent(typeof(GUITexture));
@@ -543,7 +543,7 @@ public partial class Control : MonoBehaviour
         tutorials = new Tutorial[newLine.Length - 1];
 
         for (int i = 0; i < newLine.Length - 1; i++)
-            if (!newLine[i].Trim().ToString().Equals(String.Empty))
+            if (!newLine[i].Trim().Equals(String.Empty))
             {
                 // Each line must hold at least six '|'-separated fields; fewer throws an
                 // IndexOutOfRangeException.
@@ -1006,7 +1006,7 @@ public partial class Control : MonoBehaviour
         // skipped, and a blank line leaves a null entry at that index.
         medals = new Medal[newLine.Length - 1];
         for (int i = 0; i < newLine.Length - 1; i++)
-            if (!newLine[i].Trim().ToString().Equals(String.Empty))
+            if (!newLine[i].Trim().Equals(String.Empty))
             {
                 // Fields are split on ',', so a title or description that contains a comma shifts
                 // every later field along.

@@ -143,10 +143,9 @@ public class CreditsMenu : MonoBehaviour {
 	public virtual void loadScreen(int screen) {
 		loading = true;
 		percentage.enabled = true;
-		float pos = 2;
 		Vector3 backgroundPosition = background.transform.position;
 		// A higher z draws the background over the other GUI textures while the level loads.
-		backgroundPosition.z = pos;
+		backgroundPosition.z = 2;
 		background.transform.position = backgroundPosition;
 		// The caller is expected to poll loadingOperation to update the percentage text.
 		loadingOperation = Application.LoadLevelAsync(screen);

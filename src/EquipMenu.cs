@@ -322,8 +322,8 @@ public partial class EquipMenu : MonoBehaviour {
 		};
 		// Design coordinates are kept so closeUpgradeMenu can put the texts back at their original
 		// places.
-		textPos = (int[,])System.Array.CreateInstance(typeof(int), new int[2] {infoTextCoor.Length, 2});
-		valuePos = (int[,])System.Array.CreateInstance(typeof(int), new int[2] {infoValueCoor.Length, 2});
+		textPos = new int[infoTextCoor.Length, 2];
+		valuePos = new int[infoValueCoor.Length, 2];
 		infoText = new GUIText[infoTextCoor.Length];
 		infoValue = new GUIText[infoValueCoor.Length];
 		weaponText = new GUIText[weaponTextCoor.Length];
@@ -484,7 +484,7 @@ public partial class EquipMenu : MonoBehaviour {
 		string content = playerReader.ReadToEnd();
 		playerReader.Close();
 		
-		string[] lines = content.Split("\n"[0]);
+		string[] lines = content.Split('\n');
 		playerName.text = lines[0];
 		player_exp = int.Parse(lines[1]);
 		player_ap = int.Parse(lines[2]);
@@ -500,7 +500,7 @@ public partial class EquipMenu : MonoBehaviour {
 		player_stage_clear = int.Parse(lines[16]);
 		player_medals = lines[17];
 		// The trailing comma leaves an empty last piece, which is skipped.
-		string[] medalData = player_medals.Split(","[0]);
+		string[] medalData = player_medals.Split(',');
 		for(i=0 ; i<medalData.Length-1 ; i++)
 			medalUnlocked[int.Parse(medalData[i])] = true;
 		player_kills = int.Parse(lines[18]);
@@ -727,14 +727,14 @@ public partial class EquipMenu : MonoBehaviour {
 		reader.Close();
 		
 		//split the texts based on line
-        string[] lines = content.Split("\n"[0]);
+        string[] lines = content.Split('\n');
 		string[] line = null;
 		medals = new Medal[lines.Length-1];
 		for(int i=0 ; i<lines.Length-1 ; i++)
 		{
-			if(!lines[i].Trim().ToString().Equals(string.Empty))
+			if(!lines[i].Trim().Equals(string.Empty))
 			{
-				line = lines[i].Split(","[0]);
+				line = lines[i].Split(',');
 				medals[i] = new Medal();
 				medals[i].title1 = line[0];
 				medals[i].title2 = line[1];

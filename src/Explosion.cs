@@ -11,9 +11,9 @@ public class Explosion : MonoBehaviour {
 	/// dmg must hold a boxed int; any other type throws on the cast. Records the map scroll and the
 	/// start time.
 	/// </summary>
-	public virtual void  reset (object dmg)
+	public virtual void  reset (int dmg)
 	{
-		damage = (int)dmg;
+		damage = dmg;
 		posOnMap = new Vector2(MapTiles.mapMoveX,MapTiles.mapMoveY);
 		destroyTime = Time.realtimeSinceStartup;
 	}

@@ -233,14 +233,12 @@ public class Grenade : MonoBehaviour {
 					burningTime = Time.realtimeSinceStartup;
 					
 					// Only x and y are widened; this is the 100 by 100 blast area.
-					var width = 100;
 					var size = explosion.size;
-					size.x = width;
+					size.x = 100;
 					explosion.size = size;
 					
-					var height = 100;
 					size = explosion.size;
-					size.y = height;
+					size.y = 100;
 					explosion.size = size;
 					
 					explosion.enabled = true;

@@ -55,8 +55,7 @@ public class Loading : MonoBehaviour {
 		int newW = w * Constants.screenWidth / 800;
 		int newH = h * Constants.screenHeight / 480;
 		
- 		var GObject = GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
-		var tmp = ((GUITexture) GObject);
+ 		var tmp = (GUITexture) GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
 		tmp.pixelInset = new Rect( newX, newY, newW, newH );
 		
 		return tmp;
@@ -68,9 +67,7 @@ public class Loading : MonoBehaviour {
 		int newX = x * Constants.screenWidth / 800;
 		int newY = y * Constants.screenHeight / 480;
 		
- 		var GObject = GameObject.Find( str ).GetComponent( typeof( GUIText ) );
-
-		var tmp = ((GUIText) GObject);
+ 		var tmp = (GUIText) GameObject.Find( str ).GetComponent( typeof( GUIText ) );
 		tmp.pixelOffset = new Vector2( newX, newY );
 		
 		return tmp;

@@ -80,8 +80,7 @@ public class LoseMenu : MonoBehaviour {
 		int newW = w * Constants.screenWidth / 800;
 		int newH = h * Constants.screenHeight / 480;
 		
- 		var GObject = GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
-		var tmp = ((GUITexture) GObject);
+ 		var tmp = (GUITexture) GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
 		tmp.pixelInset = new Rect( newX, newY, newW, newH );
 		
 		return tmp;
@@ -93,9 +92,7 @@ public class LoseMenu : MonoBehaviour {
 		int newX = x * Constants.screenWidth / 800;
 		int newY = y * Constants.screenHeight / 480;
 		
- 		var GObject = GameObject.Find( str ).GetComponent( typeof( GUIText ) );
-
-		var tmp = ((GUIText) GObject);
+ 		var tmp = (GUIText) GameObject.Find( str ).GetComponent( typeof( GUIText ) );
 		tmp.pixelOffset = new Vector2( newX, newY );
 		
 		return tmp;
@@ -136,18 +133,18 @@ public class LoseMenu : MonoBehaviour {
         var read = file.ReadToEnd();
 		file.Close();
 		
-		var arr = read.Split("\n"[0]);
+		var arr = read.Split('\n');
 		
-		String exp = arr[1].ToString();
+		String exp = arr[1];
 		
 		
 		int expInt = int.Parse(exp);
 		getLvl(expInt);
 		
-		String coin = arr[2].ToString();
+		String coin = arr[2];
 		info_value[2].text = coin;
 		
-		String cliff = arr[3].ToString();
+		String cliff = arr[3];
 		info_value[3].text = cliff;
 		
 	}

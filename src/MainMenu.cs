@@ -166,7 +166,7 @@ public class MainMenu : MonoBehaviour {
 			
 			for(int i=0; i<readLines.Length; i++)
 			{
-				if(!readLines[i].Trim().ToString().Equals(string.Empty))
+				if(!readLines[i].Trim().Equals(string.Empty))
 				{
 					// Lines are matched by index, so the bundled default needs at least as many
 					// lines as the saved file, and each matched line needs at least 22
@@ -240,9 +240,8 @@ public class MainMenu : MonoBehaviour {
 	{
 		loading = true;
 		percentage.enabled = true;
-		int zDepth = 2;
 		Vector3 pos = background.transform.position;
-		pos.z = zDepth;
+		pos.z = 2;
 		background.transform.position = pos;
 		loadingOperation = Application.LoadLevelAsync(screen);
 	}

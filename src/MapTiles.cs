@@ -489,24 +489,22 @@ public class MapTiles : MonoBehaviour {
 		reader.Close();
 		// The first non-empty line is "count,width": its first value sizes the first index (number
 		// of map lines) and its second the values per line. Reading stops at the first empty line.
-		string[] lines = mapData.Split("\n"[0]);
+		string[] lines = mapData.Split('\n');
 		
 		int i = 0;
-		string line = null;
 		string[] splits = null;
-		foreach(string tmp in lines) {
-			line = (string)tmp;
+		foreach(string line in lines) {
 			if(!line.Equals(String.Empty)) {
 				if(i == 0) {
-					string[] map = line.Split(","[0]);
-					mapCol = int.Parse(map[0].ToString());
-					mapRow = int.Parse(map[1].ToString());
+					string[] map = line.Split(',');
+					mapCol = int.Parse(map[0]);
+					mapRow = int.Parse(map[1]);
 					this.map = new int[mapCol, mapRow];
 				}
 				else {
-					splits = line.Split(","[0]);
+					splits = line.Split(',');
 					for(int j=0; j<mapRow; j++)
-						this.map[i-1, j] = int.Parse(splits[j].ToString());
+						this.map[i-1, j] = int.Parse(splits[j]);
 				}
 				i++;
 			}
@@ -569,7 +567,6 @@ public class MapTiles : MonoBehaviour {
 		sprite = null;
 		for(i=0; i<=maxTileCol; i++) {
 			for(j=0; j<=maxTileRow; j++) {
-				int buff = (int)(i*maxTileRow+j);
 				tiles[count].actualPosX = mapStartX+j*tileWidth;
 				tiles[count].actualPosY = mapStartY-i*tileHeight;
 				tiles[count].tile.transform.position = new Vector3(Mathf.FloorToInt(tiles[count].actualPosX), Mathf.FloorToInt(tiles[count].actualPosY), 0);
@@ -646,7 +643,7 @@ public class MapTiles : MonoBehaviour {
 			for (j=0; j<=maxTileRow; j++) {
 				// Cell (i,j) maps to tile i*(maxTileRow+1)+j, the same row-major order that
 				// createMap used to fill screenMap.
-				num = (int)(i*(maxTileRow+1)+j);
+				num = i*(maxTileRow+1)+j;
 				sprite = (OTSprite) tiles[num].tile.GetComponent("OTSprite");
 				// Cells past the map's edge keep their old frame and position and only get depth
 				// 1.
@@ -715,7 +712,6 @@ public class MapTiles : MonoBehaviour {
 				
 		//up down
 		float usedTemp;
-		float usedTemp2;
 		if(moveX != 0) {
 			for(i=0; i<=maxTileCol; i++) {
 				for(j=0; j<=maxTileRow; j++) {
@@ -725,9 +721,9 @@ public class MapTiles : MonoBehaviour {
 								moveLeft = this.moveX+moveX;
 								if(moveLeft >= (j+1)*tileWidth) {//then total move is more then 1 tile
 									colUsed = (int)(actualPosX/tileWidth);//which column number was used
-									rowUsed = (int)(-mapMoveY/tileHeight);
+									rowUsed = -mapMoveY/tileHeight;
 									if(rowUsed+maxTileCol > mapCol-1)
-										rowUsed = (int)(mapCol-1-maxTileCol);
+										rowUsed = mapCol-1-maxTileCol;
 
 									if(colUsed+maxTileRow+j >= mapRow) {
 										err1 = true;
@@ -736,7 +732,7 @@ public class MapTiles : MonoBehaviour {
 									sprite = (OTSprite)tiles[screenMap[i,j]].tile.GetComponent("OTSprite");
 									sprite._frameIndex = map[rowUsed+i, colUsed+maxTileRow+j];
 									num = (int)(moveLeft/tileWidth);//how much is totally moved
-									colUsed = (int)(maxTileRow-num+(j+1));//num+1, +1 because the column count starts with 0
+									colUsed = maxTileRow-num+(j+1);//num+1, +1 because the column count starts with 0
 									tempMap[i, colUsed] = screenMap[i,j];
 									usedTemp = actualPosX%tileWidth;
 									tiles[screenMap[i,j]].actualPosX = mapStartX+(maxTileRow+j)*tileWidth-usedTemp;
@@ -757,9 +753,9 @@ public class MapTiles : MonoBehaviour {
 								moveLeft = tileWidth-this.moveX+-moveX;//passing out of a part of map that updated before
 								if(moveLeft >= (maxTileRow+1-j)*tileWidth) {
 									colUsed = (int)(actualPosX/tileWidth+1);
-									rowUsed = (int)(-mapMoveY/tileHeight);
+									rowUsed = -mapMoveY/tileHeight;
 									if(rowUsed+maxTileCol > mapCol-1)
-										rowUsed = (int)(mapCol-1-maxTileCol);
+										rowUsed = mapCol-1-maxTileCol;
 									if(colUsed-1 < 0) {//not enough space to update the map -- effect
 										err1 = true;
 										continue;//if error then no need to change the map
@@ -797,7 +793,6 @@ public class MapTiles : MonoBehaviour {
 			if(!err1) {
 				mapMoveX = (int)actualPosX;
 				this.moveX = moveLeft%tileWidth;
-				usedTemp2 = moveX;
 			}
 			if(merge) {
 				for(i=0; i<=maxTileCol; i++) {
@@ -820,7 +815,7 @@ public class MapTiles : MonoBehaviour {
 								colUsed = (int)(actualPosX/tileWidth);
 								rowUsed = (int)(-actualPosY/tileHeight+1);
 								if(colUsed+maxTileRow > mapRow-1)
-									colUsed = (int)(mapRow-1-maxTileRow);
+									colUsed = mapRow-1-maxTileRow;
 
 								if(rowUsed-1 < 0) {
 									err2 = true;
@@ -830,7 +825,7 @@ public class MapTiles : MonoBehaviour {
 								sprite = (OTSprite)tiles[screenMap[i,j]].tile.GetComponent("OTSprite");
 								sprite._frameIndex = map[rowUsed-1, colUsed+j];
 								num = (int)(moveUp/tileHeight);
-								rowUsed = (int)(num-1);
+								rowUsed = num-1;
 								tempMap[rowUsed, j] = screenMap[i,j];
 								usedTemp = actualPosY%tileHeight;//numbers over tiles
 								tiles[screenMap[i,j]].actualPosY = mapStartY-usedTemp;
@@ -859,7 +854,7 @@ public class MapTiles : MonoBehaviour {
 								colUsed = (int)(actualPosX/tileWidth);
 								rowUsed = (int)(-actualPosY/tileHeight);
 								if(colUsed+maxTileRow > mapRow-1)
-									colUsed = (int)(mapRow-1-maxTileRow);
+									colUsed = mapRow-1-maxTileRow;
 
 								if(rowUsed+maxTileCol+i >= mapCol) {
 									err2 = true;
@@ -869,7 +864,7 @@ public class MapTiles : MonoBehaviour {
 									sprite = (OTSprite)tiles[screenMap[i,j]].tile.GetComponent("OTSprite");
 									sprite._frameIndex = map[rowUsed+maxTileCol+i, colUsed+j];
 									num = (int)(moveUp/tileHeight);
-									rowUsed = (int)(maxTileCol-num+(i+1));
+									rowUsed = maxTileCol-num+(i+1);
 									tempMap[rowUsed, j] = screenMap[i,j];
 									usedTemp = actualPosY%tileHeight;
 									tiles[screenMap[i,j]].actualPosY = mapStartY-(maxTileCol+i)*tileHeight-usedTemp;
@@ -891,14 +886,12 @@ public class MapTiles : MonoBehaviour {
 				}
 			}
 			if(err1 && err2) {
-				bool[] temp2 = new bool[] {err1, err2};
-				return temp2;
+				return new bool[] {err1, err2};
 			}
 			else {
 				if(!err2) {
 					mapMoveY = (int)actualPosY;
 					this.moveY = moveUp%tileHeight;
-					usedTemp2 = moveY;
 				}
 			}
 				
@@ -978,12 +971,12 @@ public class MapTiles : MonoBehaviour {
 						for(i=0; i<10; i++) {
 							mR = (MeshRenderer) enemyList[i+rand*10].GetComponent(typeof(MeshRenderer));
 							if(mR == null) {
-								temp = (int)(i+rand*10);
+								temp = i+rand*10;
 								break;
 							}
 							//!mR.enabled means not rendering means died
 							if(!mR.enabled) {
-								temp = (int)(i+rand*10);
+								temp = i+rand*10;
 								break;
 							}
 						}

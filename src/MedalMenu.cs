@@ -204,7 +204,7 @@ public partial class MedalMenu : MonoBehaviour
 		int w_new = w * Constants.screenWidth / 800;
 		int h_new = h * Constants.screenHeight / 480;
 		GUITexture tempObj = (GUITexture) GameObject.Find(objectUpdated).GetComponent(typeof(GUITexture));
-		((GUITexture) tempObj).pixelInset = new Rect(x_new, y_new, w_new, h_new);
+		tempObj.pixelInset = new Rect(x_new, y_new, w_new, h_new);
 		return tempObj;
 	}
 	
@@ -213,7 +213,7 @@ public partial class MedalMenu : MonoBehaviour
 		int x_new = x * Constants.screenWidth / 800;
 		int y_new = y * Constants.screenHeight / 480;
 		GUIText tempObj = (GUIText) GameObject.Find(objectUpdated).GetComponent(typeof(GUIText));
-		((GUIText) tempObj).pixelOffset = new Vector2(x_new, y_new);
+		tempObj.pixelOffset = new Vector2(x_new, y_new);
 		return tempObj;
 	}
 	
@@ -223,16 +223,16 @@ public partial class MedalMenu : MonoBehaviour
 		StringReader inventory4 = new StringReader(inventoryAssets4.text);
 		String inventory_str4 = inventory4.ReadToEnd();
 		inventory4.Close();
-		String[] inventory_details = inventory_str4.Split(new char[]{(char) '\n'});
+		String[] inventory_details = inventory_str4.Split(new char[]{'\n'});
 		String[] values = null;
 		// The last split element is dropped, so the file is expected to end with a newline. A
 		// medal's index is its line number, and blank lines leave a null at that index.
 		medals = new Medal[inventory_details.Length - 1];
 		for (int jj = 0; jj < inventory_details.Length - 1; jj++)
 		{
-			if (!inventory_details[jj].Trim().ToString().Equals(String.Empty))
+			if (!inventory_details[jj].Trim().Equals(String.Empty))
 			{
-				values = inventory_details[jj].Split(new char[]{(char) ','});
+				values = inventory_details[jj].Split(new char[]{','});
 				medals[jj] = new Medal();
 				medals[jj].title1 = values[0];
 				medals[jj].title2 = values[1];
@@ -326,9 +326,9 @@ public partial class MedalMenu : MonoBehaviour
 		StreamReader fileReader = File.OpenText(Application.persistentDataPath + "/player1.txt");
 		String fileContents = fileReader.ReadToEnd();
 		fileReader.Close();
-		playerData = fileContents.Split(new char[]{(char) '\n'});
-		String medalList = playerData[17].ToString();
-		String[] medalFeq = medalList.Split(new char[]{(char) ','});
+		playerData = fileContents.Split(new char[]{'\n'});
+		String medalList = playerData[17];
+		String[] medalFeq = medalList.Split(new char[]{','});
 		// "6,7," splits into "6", "7", "", so the last element is skipped.
 		for (int jj = 0; jj < medalFeq.Length - 1; jj++)
 			medalUnlocked[int.Parse(medalFeq[jj])] = true;

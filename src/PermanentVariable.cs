@@ -51,14 +51,14 @@ public class PermanentVariable : MonoBehaviour
 		// Splits on '\n' only, so a "\r" stays on each line; the Length - 1 bound skips the last
 		// piece, which is empty when the file ends with a newline and is otherwise a real row that
 		// is dropped.
-		string[] rawdata = data.Split (new char[] {"\n"[0]});
+		string[] rawdata = data.Split (new char[] {'\n'});
 		string[] details = null;
 		enemyData = new EnemyData[rawdata.Length - 1];
 		for (int i = 0; i < rawdata.Length - 1; i++) {
 			// A blank line leaves its enemyData slot null, which getEnemyIndexById skips.
-			if(!rawdata[i].Trim().ToString().Equals(string.Empty))
+			if(!rawdata[i].Trim().Equals(string.Empty))
 			{
-				details = rawdata[i].Split(new char[] {","[0]});
+				details = rawdata[i].Split(new char[] {','});
 				enemyData[i] = new EnemyData();
 				// Fields are positional: id, name, prefab, health, moveSpeed, attackSpeed, damage,
 				// stun, givecr, givexp; fewer than ten columns or a non-numeric value throws.
@@ -96,17 +96,17 @@ public class PermanentVariable : MonoBehaviour
 		var reader = new StringReader(asset.text);
 		string data = reader.ReadToEnd ();
 		reader.Close ();
-		string[] rawdata = data.Split (new char[] {"\n"[0]});		
+		string[] rawdata = data.Split (new char[] {'\n'});		
 		this.enemyManager = new EnemyManager(rawdata.Length - 1);
 		for (int i = 0; i < rawdata.Length - 1; i++) {
-			if(!rawdata[i].Trim().ToString().Equals(string.Empty))
-				getStageEnemyInfo(rawdata[i].Trim().ToString());
+			if(!rawdata[i].Trim().Equals(string.Empty))
+				getStageEnemyInfo(rawdata[i].Trim());
 		}
 	}
 
 	public virtual void getStageEnemyInfo(string data)
 	{
-		string[] info = data.Split (new char[] {","[0]});
+		string[] info = data.Split (new char[] {','});
 		this.enemyManager.insertStageEnemy (info);
 	}
 
@@ -115,12 +115,12 @@ public class PermanentVariable : MonoBehaviour
 		StreamReader reader = File.OpenText (Application.persistentDataPath + "/weapon.txt");
 		string data = reader.ReadToEnd ();
 		reader.Close ();
-		string[] rawdata = data.Split (new char[] {"\n"[0]});		
+		string[] rawdata = data.Split (new char[] {'\n'});		
 		// Capacity counts blank lines too, so the manager may hold fewer weapons than slots.
 		this.weaponManager = new WeaponManager(rawdata.Length - 1);
 		for (int i = 0; i < rawdata.Length - 1; i++) {
-			if(!rawdata[i].Trim().ToString().Equals(string.Empty))
-				getWeaponInfo(rawdata[i].Trim().ToString());
+			if(!rawdata[i].Trim().Equals(string.Empty))
+				getWeaponInfo(rawdata[i].Trim());
 		}
 	}
 
@@ -131,7 +131,7 @@ public class PermanentVariable : MonoBehaviour
 		for (var i = 0; i < this.weaponManager.weapon.Length; i++) {
 			data = this.weaponManager.getRawData(i);
 			// Only non-blank rows are written, so empty weapon slots are not saved.
-			if(!data.Trim().ToString().Equals(string.Empty))
+			if(!data.Trim().Equals(string.Empty))
 				sw.WriteLine (data);
 		}
 		sw.Flush ();
@@ -145,7 +145,7 @@ public class PermanentVariable : MonoBehaviour
 		var reader = new StringReader(asset.text);
 		string data = reader.ReadToEnd ();
 		reader.Close ();
-		string[] rawdata = data.Split (new char[] {"\n"[0]});
+		string[] rawdata = data.Split (new char[] {'\n'});
 
 		StreamWriter sw = new StreamWriter (Application.persistentDataPath + "/weapon.txt");
 		// Every piece is written, including the trailing empty one, so the file gains a final
@@ -161,7 +161,7 @@ public class PermanentVariable : MonoBehaviour
 
 	public virtual void getWeaponInfo(string data)
 	{
-		string[] info = data.Split (new char[] {","[0]});
+		string[] info = data.Split (new char[] {','});
 		this.weaponManager.insertWeapon (info);
 	}
 

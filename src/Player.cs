@@ -152,7 +152,7 @@ public partial class Player : MonoBehaviour
 			weaponAmmo = (GUIText)GameObject.Find("ammo_no_text").GetComponent(typeof(GUIText));
 			// There are 3 weapon slots with up to 30 pooled bullets each. The largest pool filled
 			// by createBullet is 26 (missile), so no pool size may exceed 30.
-			weaponBullet = (GameObject[,])System.Array.CreateInstance(typeof(GameObject), 3, 30);
+			weaponBullet = new GameObject[3, 30];
 			
 			playerMove = false;
 		}
@@ -280,8 +280,7 @@ public partial class Player : MonoBehaviour
 		int type = weapon.type;
 		if (type == Constants.RIFFLE)
 		{
-			string prefab = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			riffleBulletAmount = 15;
 			for (i = 0; i < riffleBulletAmount; i++)
 			{
@@ -292,8 +291,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.SHOTGUN)
 		{
-			string prefab1 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab1);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			shotgunBulletAmount = 15;
 			for (i = 0; i < shotgunBulletAmount; i++)
 			{
@@ -306,8 +304,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.MISSILE)
 		{
-			string prefab2 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab2);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			missileBulletAmount = 26;
 			for (i = 0; i < missileBulletAmount; i++)
 			{
@@ -319,8 +316,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.LASER)
 		{
-			string prefab3 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab3);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			laserBulletAmount = 10;
 			for (i = 0; i < laserBulletAmount; i++)
 			{
@@ -331,8 +327,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.GRENADE)
 		{
-			string prefab4 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab4);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			grenadeBulletAmount = 10;
 			for (i = 0; i < grenadeBulletAmount; i++)
 			{
@@ -343,8 +338,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.LASER2)
 		{
-			string prefab5 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab5);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			laser2BulletAmount = 15;
 			for (i = 0; i < laser2BulletAmount; i++)
 			{
@@ -356,8 +350,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.ROCKET)
 		{
-			string prefab6 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab6);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			rocketBulletAmount = 10;
 			for (i = 0; i < rocketBulletAmount; i++)
 			{
@@ -368,8 +361,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.GRENADE2)
 		{
-			string prefab7 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab7);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			grenade2BulletAmount = 10;
 			for (i = 0; i < grenade2BulletAmount; i++)
 			{
@@ -380,8 +372,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.MELEE)
 		{
-			string prefab8 = (string)weapon.prefab;
-			bulletPrefab = Resources.Load(prefab8);
+			bulletPrefab = Resources.Load((string)weapon.prefab);
 			GameObject meleeEffectClone = (GameObject)Instantiate(bulletPrefab);
 			meleeScript = (Melee)meleeEffectClone.GetComponent("Melee");
 			meleeScript.SetMeleeAttack(weapon.damage, weapon.particle);
@@ -450,8 +441,6 @@ public partial class Player : MonoBehaviour
 	
 	public virtual void weaponShoot(float radian)
 	{
-		string prefab = (string)weapon.prefab;
-		Object bulletPrefab = Resources.Load(prefab);
 		Bullet bullet;
 		Grenade grenade;
 		Laser laser;

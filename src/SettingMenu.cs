@@ -228,12 +228,10 @@ public partial class SettingMenu : MonoBehaviour  {
 		//display loading percentage
 		percentage.enabled = true;
 		//load the new screen in the background and move the background into a foreground
-		int count =2;
 		Vector3 position ;
-		float count1;
 		position  = background.transform.position;
 		// Moves the background to z = 2, setting its draw order while the next screen loads.
-		position.z   = count1 = count; //start from 2
+		position.z   = 2;
 		background.transform.position = position;
 		// Start an asynchronous load of the screen.
 		loadingOperation = Application.LoadLevelAsync(screen);
@@ -256,7 +254,7 @@ public partial class SettingMenu : MonoBehaviour  {
 		string[] dataSplit; //lines
 		// Splitting on newline keeps any carriage returns on the lines, and WriteLine then adds
 		// its own line ending.
-		dataSplit = data.Split("\n"[0]);
+		dataSplit = data.Split('\n');
 
 		// Overwrites player1.txt completely with the default data.
 		StreamWriter writer = new StreamWriter(Application.persistentDataPath+"/player1.txt");

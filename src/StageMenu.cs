@@ -509,13 +509,11 @@ public partial class StageMenu : MonoBehaviour {
 		}
 		else
 		{	
-            var lastPos = 0.0f;
 			for (var i = 0; i < planets.Length; i++)
 			{
 				// planetMove[i,0] is a bob phase kept in 0..8 and planetMove[i,1] its direction of
 				// +1 or -1; the planet and its two labels move by the same amount so they stay
 				// together.
-				lastPos = planetMove[i,0];
 				planetMove[i,0] += planetMove[i,1] * Time.deltaTime * 2;
 				var newY = planets[i].pixelInset.y + planetMove[i,1] * Time.deltaTime * 2;
 			    
@@ -588,7 +586,7 @@ public partial class StageMenu : MonoBehaviour {
 		var sr = File.OpenText(Application.persistentDataPath + "/player1.txt");
 		var input = sr.ReadToEnd();
 		sr.Close();
-		var results = input.Split("\n"[0]);
+		var results = input.Split('\n');
 
 		// Line 16 is the highest cleared stage: the stages up to it are cleared (2), the next one
 		// is open (1) and the rest are locked (0).

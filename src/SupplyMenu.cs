@@ -582,8 +582,7 @@ public partial class SupplyMenu : MonoBehaviour
 		// starts.
 		loading = true;
 		percentage.enabled = true;
-		var speed = 2;
-		background.transform.position = new Vector3(background.transform.position.x, background.transform.position.y, speed);
+		background.transform.position = new Vector3(background.transform.position.x, background.transform.position.y, 2);
 		
 		loadingOperation = Application.LoadLevelAsync(screen);
 	}

@@ -216,7 +216,7 @@ public class WeaponManager
 		string[] temp2 = null;
 		if (!temp.Equals(""))
 		{
-			temp2 = temp.Split(new char[] {","[0]});
+			temp2 = temp.Split(new char[] {','});
 			counter = temp2.Length;
 		}
 		else

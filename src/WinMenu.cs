@@ -119,12 +119,12 @@ public class WinMenu : MonoBehaviour
         var sr = File.OpenText(Application.persistentDataPath +"/player1.txt"); // take file
         string input = sr.ReadToEnd();
         sr.Close();
-        string[] results = input.Split("\n"[0]);
+        string[] results = input.Split('\n');
        
-        int exp=int.Parse(results[1].ToString());
+        int exp=int.Parse(results[1]);
         getLvl(exp);
-        info_value[2].text=results[2].ToString();
-        info_value[3].text=results[3].ToString();
+        info_value[2].text=results[2];
+        info_value[3].text=results[3];
     }
     
     public void loadData()

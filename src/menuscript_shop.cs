@@ -360,14 +360,14 @@ public partial class ShopMenu : MonoBehaviour {
    		var content = ChracterFile.ReadToEnd();
     	ChracterFile.Close();
     	
-    	playerData = content.Split("\n"[0]);
+    	playerData = content.Split('\n');
     	
-    	player_cash = int.Parse(playerData[3].ToString());
+    	player_cash = int.Parse(playerData[3]);
 		cashValue.text = ""+player_cash;
 		
 		//load medal
-		string medalText = playerData[17].ToString();
-		string[] medalData = medalText.Split(","[0]);
+		string medalText = playerData[17];
+		string[] medalData = medalText.Split(',');
 			
 		// The trailing comma leaves one empty last piece, which is skipped. For example, "6,12,"
 		// splits into "6", "12" and "". An empty line yields no medals.
@@ -680,10 +680,9 @@ public partial class ShopMenu : MonoBehaviour {
 	public void loadScreen(int screen) {
 		loading = true;
 		percentage.enabled = true;
-		float z = 2;
 		// A greater z draws the background over the other GUI elements while the next level loads.
 		Vector3 cameraposition = background.transform.position;
-		cameraposition.z = z;
+		cameraposition.z = 2;
 		background.transform.position = cameraposition;
 		loadingOperation = Application.LoadLevelAsync (screen);
 	}
@@ -768,7 +767,7 @@ public partial class ShopMenu : MonoBehaviour {
    		var content = ChracterFile.ReadToEnd();
     	ChracterFile.Close();
     	
-    	string[] medalLine = content.Split("\n"[0]);
+    	string[] medalLine = content.Split('\n');
     	
     	string[] medalData = null;
     	
@@ -777,8 +776,8 @@ public partial class ShopMenu : MonoBehaviour {
     	medals = new Medal[medalLine.Length-1];
     	
 		for(int i = 0; i < medalLine.Length-1; i++){
-			if(!medalLine[i].Trim().ToString().Equals(String.Empty)) {
-				medalData = medalLine[i].Split(","[0]);
+			if(!medalLine[i].Trim().Equals(String.Empty)) {
+				medalData = medalLine[i].Split(',');
 				medals[i] = new Medal();
 				medals[i].title1 = medalData[0];
 				medals[i].title2 = medalData[1];
