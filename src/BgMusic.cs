@@ -23,6 +23,4 @@ public class BgMusic : MonoBehaviour {
 	}
 	
 	public virtual void Update () {}
-
-	public virtual void Main () {}
 }

@@ -305,6 +305,4 @@ public class Bullet : MonoBehaviour {
 		boxCollider.enabled = false;
 		line.enabled = false;
 	}
-
-	public virtual void Main () {}
 }

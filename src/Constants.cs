@@ -64,6 +64,4 @@ public class Constants : MonoBehaviour {
 	public static int MAX_BLOOD_EFFECTS = 8;
 	[System.NonSerialized]
 	public static int MAX_DEAD_EFFECTS = 3;
-
-	public virtual void Main () {}
 }

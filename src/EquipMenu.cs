@@ -847,7 +847,4 @@ public partial class EquipMenu : MonoBehaviour {
 				percentage.text = "loading...";
 		}
 	}
-	
-	public virtual void Main ()
-	{}
 }

@@ -72,7 +72,4 @@ public class Explosion : MonoBehaviour {
 		Destroy(this);
 		Destroy(gameObject);
 	}
-	
-	public virtual void Main ()
-	{}
 }

@@ -202,10 +202,6 @@ public class LoseMenu : MonoBehaviour {
 		
 	}
 	
-	public void Main () {
-		
-	}
-	
 	
 
 }

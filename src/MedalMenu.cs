@@ -437,8 +437,4 @@ public partial class MedalMenu : MonoBehaviour
 		}
 	}
 	
-	virtual public void Main()
-	{
-	}
-	
 }

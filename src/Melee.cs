@@ -84,8 +84,4 @@ public class Melee : MonoBehaviour
 		}
 	}
 	
-	virtual public void Main()
-	{
-	}
-	
 }

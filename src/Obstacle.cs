@@ -102,8 +102,4 @@ public partial class Obstacle : MonoBehaviour
 		updateRect();
 	}
 	
-	virtual public void Main()
-	{
-	}
-	
 }

@@ -168,8 +168,4 @@ public class PermanentVariable : MonoBehaviour
 	public virtual void Update()
 	{
 	}
-
-	public virtual void Main()
-	{
-	}
 }

@@ -587,7 +587,4 @@ public partial class SupplyMenu : MonoBehaviour
 		loadingOperation = Application.LoadLevelAsync(screen);
 	}
 
-	public virtual void Main ()
-	{}
-
 }
