@@ -14,7 +14,7 @@ public class BgMusic : MonoBehaviour {
 		GameObject gameobject = GameObject.Find("PermanentVariable");
 		if(gameobject != null){
 			permanentVariable = (PermanentVariable) gameobject.GetComponent("PermanentVariable");
-			if(permanentVariable.musicVolumn && mainMenuMusic){
+			if(permanentVariable.musicOn && mainMenuMusic){
 				this.audio.Play();
 			}
 		}else{

@@ -125,18 +125,18 @@ public class Bullet : MonoBehaviour {
 	}
 
 	public virtual void OnCollisionEnter (Collision collision){
-		GameObject target2 = collision.gameObject;
+		GameObject other = collision.gameObject;
 		// Player-tagged objects and objects named "melee" are ignored.
-		if(target2 != null && !target2.tag.Equals("player") && !target2.name.Equals("melee")){
+		if(other != null && !other.tag.Equals("player") && !other.name.Equals("melee")){
 			bool attack = false;
-			if(target2.tag.Equals("obstacle")){
-				Obstacle obstacle = (Obstacle) target2.GetComponent("Obstacle");
+			if(other.tag.Equals("obstacle")){
+				Obstacle obstacle = (Obstacle) other.GetComponent("Obstacle");
 				if(obstacle != null){
 					obstacle.OnDamage(damage);
 					attack = true;
 				}
 			}else{
-				Player playerInfo = (Player) target2.GetComponent("Player");
+				Player playerInfo = (Player) other.GetComponent("Player");
 				if(playerInfo != null){
 					playerInfo.OnDamage(damage);
 					attack = true;
@@ -150,10 +150,10 @@ public class Bullet : MonoBehaviour {
 					destroyBullet();
 
 				if(reflect)
-					resetBullet(target2.transform.position, Random.Range(-3.0f,3.0f), target);
+					resetBullet(other.transform.position, Random.Range(-3.0f,3.0f), target);
 				
 				if(explode)
-					createExplodeEffect (target2.transform.position, damage);
+					createExplodeEffect (other.transform.position, damage);
 			}	
 		}
 	}

@@ -43,7 +43,7 @@ public class Constants : MonoBehaviour {
 	/// Left unassigned, so it is 0; weapon ids are 0..8.
 	/// </summary>
 	[System.NonSerialized]
-	public static int RIFFLE;
+	public static int RIFLE;
 	[System.NonSerialized]
 	public static int SHOTGUN = 1;
 	[System.NonSerialized]

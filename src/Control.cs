@@ -729,30 +729,30 @@ public partial class Control : MonoBehaviour
             // Each level costs 17% more than the one before, truncated to an int: 50, 58, 67, 78,
             // ... With exp 120 that is 50 for level 2 and 58 for level 3, leaving 12/67 at level
             // 3.
-            int level = 1, zongExp = exp, standardExp = 50;
+            int level = 1, remainingExp = exp, standardExp = 50;
             int previous_exp = player_previous_ex;
             player_previous_ex = exp;
-            while (zongExp >= standardExp)
+            while (remainingExp >= standardExp)
             {
                 level++;
                 // Level 50 is the cap. The remainder is pinned to the cost of that level, so the
                 // bar reads full, for example "x/x".
                 if (level == 50)
                 {
-                    zongExp = standardExp;
+                    remainingExp = standardExp;
                     break;
                 }
 
-                // previous_exp is reduced in step with zongExp, so AP is only granted for
+                // previous_exp is reduced in step with remainingExp, so AP is only granted for
                 // thresholds the old total had not already crossed. That means 2 AP for each newly
                 // gained level.
                 if (previous_exp < standardExp) player_ap += 2;
-                zongExp -= standardExp;
+                remainingExp -= standardExp;
                 previous_exp -= standardExp;
                 standardExp = (int)(standardExp * 1.17f);
             }
             levelText.text = "" + level;
-            expText.text = "" + zongExp + "/" + standardExp;
+            expText.text = "" + remainingExp + "/" + standardExp;
 
             if (level < 4) player_name = "Recruit";
             else if (level < 7) player_name = "Seasoned";

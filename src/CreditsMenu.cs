@@ -57,7 +57,7 @@ public class CreditsMenu : MonoBehaviour {
 			
 			soundPlayer = new SoundPlayer(audio);
 			// Without a PermanentVariable object, sound is on.
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 		}

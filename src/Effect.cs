@@ -35,7 +35,7 @@ public class Effect : MonoBehaviour {
 		audio.minDistance = 500;
 	
 		soundPlayer = new SoundPlayer(this.audio);
-		soundPlayer.setSound(MapTiles.permanentVariable.soundVolumn);
+		soundPlayer.setSound(MapTiles.permanentVariable.soundOn);
 	
 		soundPlayer.loadSound(sound,"Sounds/"+sound);
 		this.sound = sound;

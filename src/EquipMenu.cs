@@ -39,7 +39,7 @@ public partial class EquipMenu : MonoBehaviour {
 	public GUIText[] addedValueText,
 					 apText,
 					 upgradeTexts;
-	public GUITexture[] upgradeBUttons,
+	public GUITexture[] upgradeButtons,
 						equipButtons;
 	//==============================================//
 	//============= Screen Alignment ===============//
@@ -127,7 +127,7 @@ public partial class EquipMenu : MonoBehaviour {
 			tempAPSlot = new int[6];
 			tempAddedValue = new int[6];
 			upgradeTexts = new GUIText[6];
-			upgradeBUttons = new GUITexture[6];
+			upgradeButtons = new GUITexture[6];
 			// The first row sits at 340 and later rows get an extra 20 gap: 340, 270, 220, 170,
 			// 120, 70.
 			for(i=0 ; i<6 ; i++)
@@ -138,7 +138,7 @@ public partial class EquipMenu : MonoBehaviour {
 				addedValueText[i] = updateTextPosition(415,340-j-50*i,"added_value"+(i+1));
 				apText[i] = updateTextPosition(680,340-j-50*i,"ap_text"+(i+1));
 				upgradeTexts[i] = updateTextPosition(510,340-j-50*i,"upgrade_text"+(i+1));
-				upgradeBUttons[i] = updateUIPosition(480,330-j-50*i,139,36,"upgradebutton"+(i+1));
+				upgradeButtons[i] = updateUIPosition(480,330-j-50*i,139,36,"upgradebutton"+(i+1));
 			}
 			// Upgrade limit for each of the six stat slots, in the same order as the rows above.
 			maxUpgradeLvl = new int[6];
@@ -186,7 +186,7 @@ public partial class EquipMenu : MonoBehaviour {
 			}
 
 			soundPlayer = new SoundPlayer(this.audio);
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 		}
@@ -219,7 +219,7 @@ public partial class EquipMenu : MonoBehaviour {
 			addedValueText[i].enabled = false;
 			apText[i].enabled = false;
 			upgradeTexts[i].enabled = false;
-			upgradeBUttons[i].enabled = false;
+			upgradeButtons[i].enabled = false;
 		}
 		for(i=0 ; i<equipButtons.Length ; i++)
 			equipButtons[i].enabled = false;
@@ -682,7 +682,7 @@ public partial class EquipMenu : MonoBehaviour {
 			addedValueText[i].enabled = true;
 			apText[i].enabled = true;
 			upgradeTexts[i].enabled = true;
-			upgradeBUttons[i].enabled = true;
+			upgradeButtons[i].enabled = true;
 		}
 	}
 	
@@ -707,7 +707,7 @@ public partial class EquipMenu : MonoBehaviour {
 			addedValueText[i].enabled = false;
 			apText[i].enabled = false;
 			upgradeTexts[i].enabled = false;
-			upgradeBUttons[i].enabled = false;
+			upgradeButtons[i].enabled = false;
 		}
 		// Closing the upgrade menu also saves progress.
 		savePlayerDetails();
@@ -820,7 +820,7 @@ public partial class EquipMenu : MonoBehaviour {
 						if(closeButton.pixelInset.Contains(touch.position))
 							closeUpgradeMenu();
 						for(i=0 ; i<6 ; i++)
-							if(upgradeBUttons[i].pixelInset.Contains(touch.position))
+							if(upgradeButtons[i].pixelInset.Contains(touch.position))
 								upgradeStat(i);
 					}
 					else if(upgradeButton.enabled && upgradeButton.pixelInset.Contains(touch.position))

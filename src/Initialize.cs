@@ -11,11 +11,11 @@ public class Initialize : MonoBehaviour {
 	/// </summary>
 	public void Start () {
 		
-		var Variable = GameObject.Find("PermanentVariable");
-	    if ( Variable == null ) {
-			Variable = new GameObject("PermanentVariable");
-			Variable.AddComponent("PermanentVariable");
-			DontDestroyOnLoad(Variable);
+		var permanentObject = GameObject.Find("PermanentVariable");
+	    if ( permanentObject == null ) {
+			permanentObject = new GameObject("PermanentVariable");
+			permanentObject.AddComponent("PermanentVariable");
+			DontDestroyOnLoad(permanentObject);
 		}
 		
 	}

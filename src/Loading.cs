@@ -22,10 +22,10 @@ public class Loading : MonoBehaviour {
 			updateUIPosition(0, 0, 800, 480, "Background");
 			percentage = updateTextPosition(790, 4, "Loading" );
 			
-		  	var Variable = GameObject.Find("PermanentVariable");
+		  	var permanentObject = GameObject.Find("PermanentVariable");
 		  	PermanentVariable permanentVariable = null;
-	     	if ( Variable != null ) 
-				permanentVariable = (PermanentVariable)Variable.GetComponent("PermanentVariable");
+	     	if ( permanentObject != null ) 
+				permanentVariable = (PermanentVariable)permanentObject.GetComponent("PermanentVariable");
 			
 			// Each 12 stages share one scene: 1–12 load 11, 13–24 load 12, up to 49–60 loading 15.
 			// Stages above 60 load nothing.

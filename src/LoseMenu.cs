@@ -41,7 +41,7 @@ public class LoseMenu : MonoBehaviour {
 			for ( int i = 0 ; i < pos.Length ; i++ )
 				updateTextPosition ( pos[i][0], pos[i][1], "info_text" + (i+1) );
 			
-			// Value spots: level, experience, coin and cliff, in that order.
+			// Value spots: level, experience, AP and cash, in that order.
 			int[][] infoValuePos = new int[][] { new int[] {180, 262}, new int[] {280, 262}, new int[] {300, 241}, new int[] {475, 241},  };
 			info_value = new GUIText[infoValuePos.Length];
 			for ( int i = 0 ; i < infoValuePos.Length ; i++ )
@@ -57,13 +57,13 @@ public class LoseMenu : MonoBehaviour {
 			
 			loadPlayerDetails();
 			
-			var Variable = GameObject.Find("PermanentVariable");
-			if ( Variable != null )
-				permanentVariable = (PermanentVariable)Variable.GetComponent("PermanentVariable");
+			var permanentObject = GameObject.Find("PermanentVariable");
+			if ( permanentObject != null )
+				permanentVariable = (PermanentVariable)permanentObject.GetComponent("PermanentVariable");
 			
 			soundPlayer = new SoundPlayer(audio);
 			// Without the PermanentVariable object, sound is on.
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			
 	    	soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 			
@@ -141,11 +141,11 @@ public class LoseMenu : MonoBehaviour {
 		int expInt = int.Parse(exp);
 		getLvl(expInt);
 		
-		String coin = arr[2];
-		info_value[2].text = coin;
+		String ap = arr[2];
+		info_value[2].text = ap;
 		
-		String cliff = arr[3];
-		info_value[3].text = cliff;
+		String cash = arr[3];
+		info_value[3].text = cash;
 		
 	}
 	

@@ -102,7 +102,7 @@ public class MainMenu : MonoBehaviour {
 			if(persistent != null)
 			{
 				permanentVariable = (PermanentVariable)persistent.GetComponent("PermanentVariable");
-				soundPlayer.setSound(permanentVariable.soundVolumn);
+				soundPlayer.setSound(permanentVariable.soundOn);
 			}
 			else
 				soundPlayer.setSound(true);

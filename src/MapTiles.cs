@@ -124,9 +124,9 @@ public class MapTiles : MonoBehaviour {
 			}
 			
 			//get permanentVariable
-			var permVaraible = GameObject.Find("PermanentVariable");
-			if(permVaraible!=null) {
-				permanentVariable = (PermanentVariable)permVaraible.GetComponent("PermanentVariable");
+			var permanentObject = GameObject.Find("PermanentVariable");
+			if(permanentObject!=null) {
+				permanentVariable = (PermanentVariable)permanentObject.GetComponent("PermanentVariable");
 				updateWeaponList();
 				//get level
 				level = permanentVariable.currentStage;
@@ -170,7 +170,7 @@ public class MapTiles : MonoBehaviour {
 			// With a zero transform scale, the GUITexture's size and position come only from
 			// pixelInset. The z value of 1.9 orders it among other GUI elements.
 			indicators[i] = (GUITexture)gameObject.AddComponent(typeof(GUITexture));
-			indicators[i] = updateUIPosition2(0, 0, 50, 50, indicators[i]);
+			indicators[i] = updateUIPosition(0, 0, 50, 50, indicators[i]);
 			indicators[i].enabled = true;
 		}
 	}
@@ -178,7 +178,7 @@ public class MapTiles : MonoBehaviour {
 	/// <summary>
 	/// Scales from an 800x480 layout. At 1280x720, a 50x50 box becomes 80x75.
 	/// </summary>
-	public virtual GUITexture updateUIPosition2(int x, int y, int w, int h, GUITexture gui) {
+	public virtual GUITexture updateUIPosition(int x, int y, int w, int h, GUITexture gui) {
 		//create some temporary variables
 		int tempX = x*Constants.screenWidth/800;
 		int tempY = y*Constants.screenHeight/480;
@@ -243,7 +243,7 @@ public class MapTiles : MonoBehaviour {
 
 	public virtual void createSounds() {
 		soundPlayer = new SoundPlayer(audio);
-		soundPlayer.setSound(permanentVariable.soundVolumn);
+		soundPlayer.setSound(permanentVariable.soundOn);
 		soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 	}
 
@@ -362,7 +362,7 @@ public class MapTiles : MonoBehaviour {
 	
 	public virtual void createBloodEffect() {
 		int i;
-		Effect Ef = null;
+		Effect effect = null;
 		
 		bloodEffect = new GameObject[Constants.MAX_BLOOD_EFFECTS];
 		smallBloodEffect = new GameObject[Constants.MAX_BLOOD_EFFECTS];
@@ -370,12 +370,12 @@ public class MapTiles : MonoBehaviour {
 		for(i=0; i<Constants.MAX_BLOOD_EFFECTS; i++) {
 			//small blood
 			smallBloodEffect[i] = (GameObject)Instantiate(Resources.Load("Effects/pfx/bloodsmall"));
-			Ef = (Effect)smallBloodEffect[i].AddComponent("Effect");
-			Ef.start();
+			effect = (Effect)smallBloodEffect[i].AddComponent("Effect");
+			effect.start();
 			//big blood
 			bigBloodEffect[i] = (GameObject)Instantiate(Resources.Load("Effects/pfx/bloodbig"));
-			Ef = (Effect)bigBloodEffect[i].AddComponent("Effect");
-			Ef.start();
+			effect = (Effect)bigBloodEffect[i].AddComponent("Effect");
+			effect.start();
 		}
 		
 		deadEffect = new GameObject[Constants.MAX_DEAD_EFFECTS];
@@ -384,18 +384,18 @@ public class MapTiles : MonoBehaviour {
 		for(i=0; i<Constants.MAX_DEAD_EFFECTS; i++) {
 			//small blood
 			smallDeadEffect[i] = (GameObject)Instantiate(Resources.Load("Effects/pfx/bloodngibsSmall"));
-			Ef = (Effect)smallDeadEffect[i].AddComponent("Effect");
-			Ef.start();
+			effect = (Effect)smallDeadEffect[i].AddComponent("Effect");
+			effect.start();
 			//big blood
 			bigDeadEffect[i] = (GameObject)Instantiate(Resources.Load("Effects/pfx/bloodngibs"));
-			Ef = (Effect)bigDeadEffect[i].AddComponent("Effect");
-			Ef.start();
+			effect = (Effect)bigDeadEffect[i].AddComponent("Effect");
+			effect.start();
 		}
 	}
 	
 	public static void DeadEffect(string tag, int index, Vector2 position) {
 		int i;
-		Effect Ef = null;
+		Effect effect = null;
 		switch(tag) {
 			// Players get no death effect.
 			case "player" :
@@ -404,20 +404,20 @@ public class MapTiles : MonoBehaviour {
 				// Takes the first ready effect. If none is ready, nothing plays and
 				// deadEffect[index] keeps its old object. index must be below MAX_DEAD_EFFECTS.
 				for(i=0; i<Constants.MAX_DEAD_EFFECTS; i++) {
-					Ef = (Effect)smallDeadEffect[i].GetComponent("Effect");
-					if(Ef.ready) {
+					effect = (Effect)smallDeadEffect[i].GetComponent("Effect");
+					if(effect.ready) {
 						deadEffect[index] = smallDeadEffect[i];
-						Ef.reset(new Vector3(position.x, position.y, -5));
+						effect.reset(new Vector3(position.x, position.y, -5));
 						break;
 					}
 				}
 				break;
 			case "bigEnemy" :
 				for(i=0; i<Constants.MAX_DEAD_EFFECTS; i++) {
-					Ef = (Effect)bigDeadEffect[i].GetComponent("Effect");
-					if(Ef.ready) {
+					effect = (Effect)bigDeadEffect[i].GetComponent("Effect");
+					if(effect.ready) {
 						deadEffect[index] = bigDeadEffect[i];
-						Ef.reset(new Vector3(position.x, position.y, -5));
+						effect.reset(new Vector3(position.x, position.y, -5));
 						break;
 					}
 				}
@@ -427,26 +427,26 @@ public class MapTiles : MonoBehaviour {
 	
 	public static void BloodEffect(string tag, int index, Vector2 position) {
 		int i;
-		Effect Ef = null;
+		Effect effect = null;
 		switch(tag) {
 			// The player shares the small blood pool.
 			case "player" :
 			case "smallEnemy" :
 				for(i=0; i<Constants.MAX_BLOOD_EFFECTS; i++) {
-					Ef = (Effect)smallBloodEffect[i].GetComponent("Effect");
-					if(Ef.ready) {
+					effect = (Effect)smallBloodEffect[i].GetComponent("Effect");
+					if(effect.ready) {
 						bloodEffect[index] = smallBloodEffect[i];
-						Ef.reset(new Vector3(position.x, position.y, -5));
+						effect.reset(new Vector3(position.x, position.y, -5));
 						break;
 					}
 				}
 				break;
 			case "bigEnemy" :
 				for(i=0; i<Constants.MAX_BLOOD_EFFECTS; i++) {
-					Ef = (Effect)bigBloodEffect[i].GetComponent("Effect");
-					if(Ef.ready) {
+					effect = (Effect)bigBloodEffect[i].GetComponent("Effect");
+					if(effect.ready) {
 						bloodEffect[index] = bigBloodEffect[i];
-						Ef.reset(new Vector3(position.x, position.y, -5));
+						effect.reset(new Vector3(position.x, position.y, -5));
 						break;
 					}
 				}
@@ -707,16 +707,16 @@ public class MapTiles : MonoBehaviour {
 				tempMap[i,j] = -1;
 		
 		bool merge = false;
-		bool err1 = false;
-		bool err2 = false;
+		bool blockedX = false;
+		bool blockedY = false;
 				
 		//up down
 		float usedTemp;
 		if(moveX != 0) {
 			for(i=0; i<=maxTileCol; i++) {
 				for(j=0; j<=maxTileRow; j++) {
-					if(!(err1 && err2)) {
-						if(!err1) {
+					if(!(blockedX && blockedY)) {
+						if(!blockedX) {
 							if(moveX > 0) { //move right
 								moveLeft = this.moveX+moveX;
 								if(moveLeft >= (j+1)*tileWidth) {//then total move is more then 1 tile
@@ -726,7 +726,7 @@ public class MapTiles : MonoBehaviour {
 										rowUsed = mapCol-1-maxTileCol;
 
 									if(colUsed+maxTileRow+j >= mapRow) {
-										err1 = true;
+										blockedX = true;
 										continue;//if error then no need to change the map
 									}
 									sprite = (OTSprite)tiles[screenMap[i,j]].tile.GetComponent("OTSprite");
@@ -757,7 +757,7 @@ public class MapTiles : MonoBehaviour {
 									if(rowUsed+maxTileCol > mapCol-1)
 										rowUsed = mapCol-1-maxTileCol;
 									if(colUsed-1 < 0) {//not enough space to update the map -- effect
-										err1 = true;
+										blockedX = true;
 										continue;//if error then no need to change the map
 									}
 									sprite = (OTSprite)tiles[screenMap[i,j]].tile.GetComponent("OTSprite");
@@ -774,7 +774,7 @@ public class MapTiles : MonoBehaviour {
 									if(moveLeft>=tileWidth) {
 										colUsed = (int)(actualPosX/tileHeight+1);
 										if(colUsed-1 < 0) {
-											err1 = true;
+											blockedX = true;
 											continue;
 										}
 										num = (int)(moveLeft/tileWidth);
@@ -790,7 +790,7 @@ public class MapTiles : MonoBehaviour {
 					}
 				}//inner for loop
 			}
-			if(!err1) {
+			if(!blockedX) {
 				mapMoveX = (int)actualPosX;
 				this.moveX = moveLeft%tileWidth;
 			}
@@ -808,7 +808,7 @@ public class MapTiles : MonoBehaviour {
 		if(moveY != 0) {
 			for(i=0; i<=maxTileCol; i++) {
 				for(j=0; j<=maxTileRow; j++) {
-					if(!err2) {
+					if(!blockedY) {
 						if(moveY > 0) {//move up
 							moveUp = tileHeight-this.moveY+moveY;
 							if(moveUp >= (maxTileCol+1-i)*tileHeight) {//move > 1 tile
@@ -818,7 +818,7 @@ public class MapTiles : MonoBehaviour {
 									colUsed = mapRow-1-maxTileRow;
 
 								if(rowUsed-1 < 0) {
-									err2 = true;
+									blockedY = true;
 									continue;
 								}
 								
@@ -836,7 +836,7 @@ public class MapTiles : MonoBehaviour {
 								if(moveUp >= tileHeight) {
 									rowUsed = (int)(-actualPosY/tileHeight+1);
 									if(rowUsed-1 < 0) {
-										err2 = true;
+										blockedY = true;
 										continue;
 									}
 									num = (int)(moveUp/tileHeight);
@@ -857,7 +857,7 @@ public class MapTiles : MonoBehaviour {
 									colUsed = mapRow-1-maxTileRow;
 
 								if(rowUsed+maxTileCol+i >= mapCol) {
-									err2 = true;
+									blockedY = true;
 									continue;
 								}
 								else {
@@ -885,11 +885,11 @@ public class MapTiles : MonoBehaviour {
 					}
 				}
 			}
-			if(err1 && err2) {
-				return new bool[] {err1, err2};
+			if(blockedX && blockedY) {
+				return new bool[] {blockedX, blockedY};
 			}
 			else {
-				if(!err2) {
+				if(!blockedY) {
 					mapMoveY = (int)actualPosY;
 					this.moveY = moveUp%tileHeight;
 				}
@@ -899,9 +899,9 @@ public class MapTiles : MonoBehaviour {
 		if(merge)
 			screenMap = tempMap;
 		// A blocked axis passes its move to the player instead of the map.
-		if(err1)
+		if(blockedX)
 			playerToMoveX += moveX;
-		if(err2)
+		if(blockedY)
 			playerToMoveY += moveY;
 		return null;
 	}

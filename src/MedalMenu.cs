@@ -115,7 +115,7 @@ public partial class MedalMenu : MonoBehaviour
 			if (permanentVariableObj != null)
 				permanentVariable = (PermanentVariable) permanentVariableObj.GetComponent("PermanentVariable");
 			soundPlayer = new SoundPlayer(audio);
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 		}
 	}
@@ -219,20 +219,20 @@ public partial class MedalMenu : MonoBehaviour
 	
 	public virtual void  loadMedalText()
 	{
-		TextAsset inventoryAssets4 = (TextAsset) Resources.Load("Stage/medal", typeof(TextAsset));
-		StringReader inventory4 = new StringReader(inventoryAssets4.text);
-		String inventory_str4 = inventory4.ReadToEnd();
-		inventory4.Close();
-		String[] inventory_details = inventory_str4.Split(new char[]{'\n'});
+		TextAsset medalFile = (TextAsset) Resources.Load("Stage/medal", typeof(TextAsset));
+		StringReader reader = new StringReader(medalFile.text);
+		String content = reader.ReadToEnd();
+		reader.Close();
+		String[] lines = content.Split(new char[]{'\n'});
 		String[] values = null;
 		// The last split element is dropped, so the file is expected to end with a newline. A
 		// medal's index is its line number, and blank lines leave a null at that index.
-		medals = new Medal[inventory_details.Length - 1];
-		for (int jj = 0; jj < inventory_details.Length - 1; jj++)
+		medals = new Medal[lines.Length - 1];
+		for (int jj = 0; jj < lines.Length - 1; jj++)
 		{
-			if (!inventory_details[jj].Trim().Equals(String.Empty))
+			if (!lines[jj].Trim().Equals(String.Empty))
 			{
-				values = inventory_details[jj].Split(new char[]{','});
+				values = lines[jj].Split(new char[]{','});
 				medals[jj] = new Medal();
 				medals[jj].title1 = values[0];
 				medals[jj].title2 = values[1];
@@ -303,12 +303,12 @@ public partial class MedalMenu : MonoBehaviour
 				playerData[17] = playerData[17] + jj + ",";
 		System.DateTime dateTime = System.DateTime.Now;
 		// Seconds since local midnight; 01:02:03 gives 3723.
-		int ePM_time = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
-		int time_diff = ePM_time - permanentVariable.startTime;
+		int currentSecond = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
+		int time_diff = currentSecond - permanentVariable.startTime;
 		if (time_diff < 0)
 			time_diff += 24 * 60 * 60;
 		// Moving startTime to now keeps the same interval from being added again on the next save.
-		permanentVariable.startTime = ePM_time;
+		permanentVariable.startTime = currentSecond;
 		player_time_spent += time_diff;
 		if (player_time_spent > 9999999)
 			player_time_spent = 9999999;
@@ -328,10 +328,10 @@ public partial class MedalMenu : MonoBehaviour
 		fileReader.Close();
 		playerData = fileContents.Split(new char[]{'\n'});
 		String medalList = playerData[17];
-		String[] medalFeq = medalList.Split(new char[]{','});
+		String[] medalData = medalList.Split(new char[]{','});
 		// "6,7," splits into "6", "7", "", so the last element is skipped.
-		for (int jj = 0; jj < medalFeq.Length - 1; jj++)
-			medalUnlocked[int.Parse(medalFeq[jj])] = true;
+		for (int jj = 0; jj < medalData.Length - 1; jj++)
+			medalUnlocked[int.Parse(medalData[jj])] = true;
 		player_time_spent = int.Parse(playerData[19]);
 	}
 	
@@ -358,8 +358,8 @@ public partial class MedalMenu : MonoBehaviour
 	{
 		int ii = 0;
 		System.DateTime dateTime = System.DateTime.Now;
-		int ePM_time = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
-		int time_diff = ePM_time - permanentVariable.startTime;
+		int currentSecond = dateTime.Hour * 60 * 60 + dateTime.Minute * 60 + dateTime.Second;
+		int time_diff = currentSecond - permanentVariable.startTime;
 		if (time_diff < 0)
 			time_diff += 24 * 60 * 60;
 		for (ii = 6; ii <= 8; ii++)

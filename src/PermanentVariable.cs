@@ -15,8 +15,8 @@ public class PermanentVariable : MonoBehaviour
 	public int survivalReward;
 	public string[] unlock;
 	public int currentStage;
-	public bool musicVolumn;
-	public bool soundVolumn;
+	public bool musicOn;
+	public bool soundOn;
 	public int startTime;
 
 	public PermanentVariable()
@@ -30,8 +30,8 @@ public class PermanentVariable : MonoBehaviour
 		// Seconds since midnight, e.g. 01:02:03 gives 3723; it wraps to a smaller value after
 		// midnight.
 		startTime = (time.Hour * 60 * 60) + (time.Minute * 60) + time.Second;
-		musicVolumn = true;
-		soundVolumn = true;
+		musicOn = true;
+		soundOn = true;
 		// Weapons load first and read weapon.txt from persistent storage; on a first launch the
 		// defaults are written there first.
 		if (File.Exists(Application.persistentDataPath + "/weapon.txt"))

@@ -24,8 +24,8 @@ public partial class Player : MonoBehaviour
 	public WeaponObject weapon;
 	public float regenTime = 0;
 	public GUITexture healthBar;
-	public int perC;
-	public int smoothPerC;
+	public int healthWidth;
+	public int shownHealthWidth;
 	public GUITexture weaponIcon;
 	public float moveX;
 	public float moveY;
@@ -55,8 +55,8 @@ public partial class Player : MonoBehaviour
 	
 	public BoxCollider boxCollider;
 	public MeshRenderer meshRenderer;
-	public int riffleBulletAmount;
-	public GameObject[] riffleBullet;
+	public int rifleBulletAmount;
+	public GameObject[] rifleBullet;
 	public int shotgunBulletAmount;
 	public GameObject[] shotgunBullet;
 	public int missileBulletAmount;
@@ -278,11 +278,11 @@ public partial class Player : MonoBehaviour
 		Grenade grenade;
 		Laser laser;
 		int type = weapon.type;
-		if (type == Constants.RIFFLE)
+		if (type == Constants.RIFLE)
 		{
 			bulletPrefab = Resources.Load((string)weapon.prefab);
-			riffleBulletAmount = 15;
-			for (i = 0; i < riffleBulletAmount; i++)
+			rifleBulletAmount = 15;
+			for (i = 0; i < rifleBulletAmount; i++)
 			{
 				weaponBullet[weaponNo, i] = (GameObject)Instantiate(bulletPrefab);
 				bullet = (Bullet)weaponBullet[weaponNo, i].GetComponent("Bullet");
@@ -385,7 +385,7 @@ public partial class Player : MonoBehaviour
 		_transform = transform;
 		posOnMap = new Vector2(MapTiles.mapMoveX, MapTiles.mapMoveY);
 		health = maxHealth;
-		smoothPerC = 0;
+		shownHealthWidth = 0;
 		updateHealthBar();
 		meshRenderer.enabled = true;
 		boxCollider.enabled = true;
@@ -416,7 +416,7 @@ public partial class Player : MonoBehaviour
 	public virtual void respawnPlayer()
 	{
 		health = maxHealth;
-		smoothPerC = 0;
+		shownHealthWidth = 0;
 		updateHealthBar();
 		meshRenderer.enabled = true;
 		boxCollider.enabled = true;
@@ -472,13 +472,13 @@ public partial class Player : MonoBehaviour
 		shootEffectInfo.reset(new Vector3(_transform.position.x, _transform.position.y, -5));
 		
 		int type = weapon.type;
-		if (type == Constants.RIFFLE)
+		if (type == Constants.RIFLE)
 		{
 			// Each shot takes the first pooled bullet whose line is off. If the whole pool is busy
 			// that shot is dropped, but the ammo was already spent above.
 			for (shot = 0; shot < weapon.shots; shot++)
 			{
-				for (bulletNo = 0; bulletNo < riffleBulletAmount; bulletNo++)
+				for (bulletNo = 0; bulletNo < rifleBulletAmount; bulletNo++)
 				{
 					bullet = (Bullet)weaponBullet[currentWeapon, bulletNo].GetComponent("Bullet");
 			
@@ -1095,7 +1095,7 @@ public partial class Player : MonoBehaviour
 	/// </summary>
 	public virtual void updateHealthBar()
 	{
-		perC = health * maxHealthWidth / maxHealth;
+		healthWidth = health * maxHealthWidth / maxHealth;
 	}
 	
 	/// <summary>
@@ -1104,12 +1104,12 @@ public partial class Player : MonoBehaviour
 	/// </summary>
 	public virtual void updateHealthAnimation()
 	{
-		if (smoothPerC < perC)
-			smoothPerC++;
-		else if (smoothPerC > perC)
-			smoothPerC--;
+		if (shownHealthWidth < healthWidth)
+			shownHealthWidth++;
+		else if (shownHealthWidth > healthWidth)
+			shownHealthWidth--;
 		
-		healthBar.pixelInset = new Rect(healthXPos, healthYPos, smoothPerC, healthHeight);
+		healthBar.pixelInset = new Rect(healthXPos, healthYPos, shownHealthWidth, healthHeight);
 	}
 	
 	/// <summary>

@@ -46,21 +46,21 @@ public partial class SettingMenu : MonoBehaviour  {
 			percentage.enabled=false;
 
 			//find permanent variable
-			GameObject permanentVariable_ = GameObject.Find("PermanentVariable");
-			if(permanentVariable_!= null)
+			GameObject permanentObject = GameObject.Find("PermanentVariable");
+			if(permanentObject!= null)
 			{
 				//update the state of sound and music option
-				 permanentVariable = (PermanentVariable)permanentVariable_.GetComponent("PermanentVariable");
+				 permanentVariable = (PermanentVariable)permanentObject.GetComponent("PermanentVariable");
 
-				onOffMusic(permanentVariable.musicVolumn);
-				onOffSound(permanentVariable.soundVolumn);
+				onOffMusic(permanentVariable.musicOn);
+				onOffSound(permanentVariable.soundOn);
 	
 			}
 
 			//load sounds
 			soundPlayer = new SoundPlayer(audio);
 			// permanentVariable is only assigned when the object was found; without it, sound is on.
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 
 			resetEnabled = true;
@@ -139,7 +139,7 @@ public partial class SettingMenu : MonoBehaviour  {
 	public virtual void onOffMusic(bool onOff)
 	{
 		musicOn = onOff;
-		permanentVariable.musicVolumn = onOff;
+		permanentVariable.musicOn = onOff;
 		button[0].enabled = onOff;
 		button[1].enabled = !onOff;
 	}
@@ -148,8 +148,8 @@ public partial class SettingMenu : MonoBehaviour  {
 	public virtual void onOffSound(bool onOff)
 	{
 		soundOn = onOff;
-		permanentVariable.soundVolumn = onOff;
-		// Start calls this before it makes the sound player, and then sets it from soundVolumn.
+		permanentVariable.soundOn = onOff;
+		// Start calls this before it makes the sound player, and then sets it from soundOn.
 		if(soundPlayer != null)
 			soundPlayer.setSound(onOff);
 		button[2].enabled = onOff;

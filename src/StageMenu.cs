@@ -161,15 +161,15 @@ public partial class StageMenu : MonoBehaviour {
 
                 if (permanentVariable.currentStage > 0)
                 {
-                    // Stages are 1-based with 12 per page, so stage 13 opens page 1; resetMenu2
+                    // Stages are 1-based with 12 per page, so stage 13 opens page 1; resetStageMenu
                     // then skips the planet view.
                     selectPage((permanentVariable.currentStage-1) / 12);
-                    resetMenu2();
+                    resetStageMenu();
                 }
             }
             soundPlayer = new SoundPlayer(audio);
             // Without a PermanentVariable object, sound is on.
-            soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+            soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 
             soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
         }
@@ -206,7 +206,7 @@ public partial class StageMenu : MonoBehaviour {
 									if (planets[i].pixelInset.Contains(t.position))
 									{
 										selectPage(i);
-										resetMenu2();
+										resetStageMenu();
 									}
 								}
 							}
@@ -295,7 +295,7 @@ public partial class StageMenu : MonoBehaviour {
 		return text;
 	}
 
-    public virtual void resetMenu1()
+    public virtual void resetPlanetMenu()
 	{
         getAlignmentData();
 		buttonReady = false;
@@ -327,7 +327,7 @@ public partial class StageMenu : MonoBehaviour {
 
 	}
 
-	public virtual void resetMenu2()
+	public virtual void resetStageMenu()
 	{	
 		stageMenu1 = updateUIPosition(0, 240, 645, 0, "stage1");
 		stageTitle.enabled = false;
@@ -650,7 +650,7 @@ public partial class StageMenu : MonoBehaviour {
 				stageStatusText[i].enabled = false;
 			}
 			selectButtonSpeed = 0;
-			resetMenu1();
+			resetPlanetMenu();
 		}
 	}
 

@@ -48,7 +48,7 @@ public partial class SupplyMenu : MonoBehaviour
 	public GUIText[] upgradeTexts;
 	public GUIText[] priceText;
 	public int[] prices;
-	public GUITexture[] upgradeBUttons;
+	public GUITexture[] upgradeButtons;
 	
 	public bool loading;
 	public AsyncOperation loadingOperation;
@@ -107,7 +107,7 @@ public partial class SupplyMenu : MonoBehaviour
 			tempAPSlot = new int[6];
 			tempAddedValue = new int[6];
 			upgradeTexts = new GUIText[6];
-			upgradeBUttons = new GUITexture[6];
+			upgradeButtons = new GUITexture[6];
 			
 			for (var x = 0; x < 6; x++)
 			{
@@ -122,7 +122,7 @@ public partial class SupplyMenu : MonoBehaviour
 				addedValueText[x] = updateTextPosition(415, 340 - gap - 50 * x, "added_value" + (x+1));
 				apText[x]= updateTextPosition(680, 340 - gap - 50 * x, "ap_text" + (x+1));
 				upgradeTexts[x] = updateTextPosition(510, 340 - gap - 50 * x, "upgrade_text" + (x+1));
-				upgradeBUttons[x] = updateUIPosition(480, 330 - gap - 50 * x, 139, 36, "upgradebutton" + (x+1));
+				upgradeButtons[x] = updateUIPosition(480, 330 - gap - 50 * x, 139, 36, "upgradebutton" + (x+1));
 			}
 			
 			// equipMenu1 grows by twice the screen height per second and is full after half a
@@ -153,13 +153,13 @@ public partial class SupplyMenu : MonoBehaviour
 				permanentVariable = (PermanentVariable) permanent.GetComponent("PermanentVariable");
 			
 			soundPlayer = new SoundPlayer(this.audio);
-			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable == null || permanentVariable.soundOn);
 			soundPlayer.loadSound("RELOAD_SOUND", "Sounds/Reload");
 			
 		}
 		else
 		{
-			initialize2();
+			resetAnimatedUI();
 			// Health, lives and cash have changed since the last opening.
 			loadPlayerDetails();
 		}
@@ -200,13 +200,13 @@ public partial class SupplyMenu : MonoBehaviour
 			addedValueText[x].enabled = false;
 			apText[x].enabled = false;
 			upgradeTexts[x].enabled = false;
-			upgradeBUttons[x].enabled = false;
+			upgradeButtons[x].enabled = false;
 		}
 		backText.enabled = false;
 		button.enabled = false;
 	}
 	
-	public virtual void initialize2 ()
+	public virtual void resetAnimatedUI ()
 	{
 		equipMenu1 = updateUIPosition(0, 240, 645, 0, "equip1");
 		equipMenu2 = updateUIPosition(648, -480, 152, 480, "equip2");
@@ -249,14 +249,15 @@ public partial class SupplyMenu : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Each row of t1, t2, t4 and t5 is an x,y position in 800x480 layout units, and t3 rows are
-	/// x,y,w,h. Row i drives the scene object with suffix i+1, so row 0 of t1 maps to "info_text1".
+	/// Each row of infoTextCoor, infoValueCoor, weaponTextCoor and priceTextCoor is an x,y position
+	/// in 800x480 layout units, and weaponButtonCoor rows are x,y,w,h. Row i drives the scene object
+	/// with suffix i+1, so row 0 of infoTextCoor maps to "info_text1".
 	/// Array sizes come from the tables, so a new row needs a matching scene object.
 	/// </summary>
 	public virtual void getAlignmentData ()
 	{
 		var x = 0;
-		var t1 = new int[][]{
+		var infoTextCoor = new int[][]{
 			new int[]{20, 420},
 			new int[]{120, 420},
 			new int[]{350, 420},
@@ -275,7 +276,7 @@ public partial class SupplyMenu : MonoBehaviour
 			new int[]{260, 93},
 			new int[]{266, 61},
 			};
-		var t2 = new int[][]{
+		var infoValueCoor = new int[][]{
 			new int[]{75, 420},
 			new int[]{150, 420},
 			new int[]{480, 420},
@@ -290,63 +291,63 @@ public partial class SupplyMenu : MonoBehaviour
 			new int[]{290, 247},
 			new int[]{290, 173},
 			};
-		var t3 = new int[][]{
+		var weaponButtonCoor = new int[][]{
 			new int[]{492,324,139,36},
 			new int[]{492,249,139,36},
 			new int[]{492,175,139,36},
 			};
 		
-		var t4 = new int[][]{
+		var weaponTextCoor = new int[][]{
 			new int[]{528,334},
 			new int[]{528,259},
 			new int[]{528,185},
 			};
-		var t5 = new int[][]{
+		var priceTextCoor = new int[][]{
 			new int[]{25,258},
 			new int[]{500,312},
 			new int[]{500,237},
 			new int[]{500,163},
 			};
 		
-		textPos = new int[t1.Length,2];
-		valuePos = new int[t2.Length,2];
+		textPos = new int[infoTextCoor.Length,2];
+		valuePos = new int[infoValueCoor.Length,2];
 		
-		infoText = new GUIText[t1.Length];
-		infoValue = new GUIText[t2.Length];
-		weaponText = new GUIText[t4.Length];
-		weaponButton = new GUITexture[t3.Length];
-		priceText = new GUIText[t5.Length];
-		prices = new int[t5.Length];
+		infoText = new GUIText[infoTextCoor.Length];
+		infoValue = new GUIText[infoValueCoor.Length];
+		weaponText = new GUIText[weaponTextCoor.Length];
+		weaponButton = new GUITexture[weaponButtonCoor.Length];
+		priceText = new GUIText[priceTextCoor.Length];
+		prices = new int[priceTextCoor.Length];
 		
 		for (x = 0; x < infoText.Length; x++)
 		{
-			textPos[x,0] = t1[x][0];
-			textPos[x,1] = t1[x][1];
+			textPos[x,0] = infoTextCoor[x][0];
+			textPos[x,1] = infoTextCoor[x][1];
 			
-			infoText[x] = updateTextPosition(t1[x][0], t1[x][1], "info_text" + (x+1));
+			infoText[x] = updateTextPosition(infoTextCoor[x][0], infoTextCoor[x][1], "info_text" + (x+1));
 			infoText[x].enabled = false;
 		}
 		for (x = 0; x < infoValue.Length; x++)
 		{
-			valuePos[x,0] = t2[x][0];
-			valuePos[x,1] = t2[x][1];
+			valuePos[x,0] = infoValueCoor[x][0];
+			valuePos[x,1] = infoValueCoor[x][1];
 		
-			infoValue[x] = updateTextPosition(t2[x][0], t2[x][1], "info_value" + (x+1));
+			infoValue[x] = updateTextPosition(infoValueCoor[x][0], infoValueCoor[x][1], "info_value" + (x+1));
 			infoValue[x].enabled = false;
 		}
 		for (x = 0; x < weaponText.Length; x++)
 		{
-			weaponText[x] = updateTextPosition(t4[x][0], t4[x][1], "weaponbutton_text" + (x+1));
+			weaponText[x] = updateTextPosition(weaponTextCoor[x][0], weaponTextCoor[x][1], "weaponbutton_text" + (x+1));
 			weaponText[x].enabled = false;
 		}
 		for (x = 0; x < weaponButton.Length; x++)
 		{
-			weaponButton[x] = updateUIPosition(t3[x][0], t3[x][1], t3[x][2], t3[x][3], "weaponbutton" + (x+1));
+			weaponButton[x] = updateUIPosition(weaponButtonCoor[x][0], weaponButtonCoor[x][1], weaponButtonCoor[x][2], weaponButtonCoor[x][3], "weaponbutton" + (x+1));
 			weaponButton[x].enabled = false;
 		}
 		for (x = 0; x < priceText.Length; x++)
 		{
-			priceText[x] = updateTextPosition(t5[x][0], t5[x][1], "price_text" + (x+1));	
+			priceText[x] = updateTextPosition(priceTextCoor[x][0], priceTextCoor[x][1], "price_text" + (x+1));	
 			priceText[x].enabled = false;
 		}
 		
@@ -455,8 +456,8 @@ public partial class SupplyMenu : MonoBehaviour
 		infoValue[4].text = "" + Control.playerInfo.health + "/" + Control.playerInfo.maxHealth;
 		
 		// The lives maximum is the base retry count plus one per point in AP slot 1.
-		var math = Control.player_base_retry + 1 * Control.player_ap_slot[1];
-		infoValue[5].text = "" + Control.playerInfo.life + "/" + math;
+		var maxLives = Control.player_base_retry + 1 * Control.player_ap_slot[1];
+		infoValue[5].text = "" + Control.playerInfo.life + "/" + maxLives;
 		
 		// Slots 2 to 5 add 10 per point. For example, base defence 5 with 3 points shows "35%".
 		infoValue[6].text = "" + ( Control.player_base_def + 10 * Control.player_ap_slot[2] ) + "%";
@@ -473,23 +474,23 @@ public partial class SupplyMenu : MonoBehaviour
 	public virtual void getLvl (int exp)
 	{
 		var lvl = 1;
-		var exp2 = exp;
-		var exp3 = 50;
+		var remainingExp = exp;
+		var expNeeded = 50;
 		
-		while (exp2 >= exp3)
+		while (remainingExp >= expNeeded)
 		{
 			lvl++;
 			if (lvl == 50)
 			{
-				exp2 = exp3;
+				remainingExp = expNeeded;
 				break;
 			}
-			exp2 -= exp3;
-			exp3 = (int)(exp3 * 1.170f);
+			remainingExp -= expNeeded;
+			expNeeded = (int)(expNeeded * 1.170f);
 		}
 		
 		infoValue[0].text = "" + lvl;
-		infoValue[1].text = "" + exp2 + "/" + exp3;
+		infoValue[1].text = "" + remainingExp + "/" + expNeeded;
 	}
 	
 	/// <summary>

@@ -55,7 +55,7 @@ public class WinMenu : MonoBehaviour
                 permanentVariable=(PermanentVariable)pv.GetComponent("PermanentVariable");
   
             soundPlayer=new SoundPlayer(audio);
-            soundPlayer.setSound(permanentVariable.soundVolumn);
+            soundPlayer.setSound(permanentVariable.soundOn);
             soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 
             loadData();

@@ -207,7 +207,7 @@ public partial class ShopMenu : MonoBehaviour {
 			}
 			
 			soundPlayer = new SoundPlayer(audio);
-			soundPlayer.setSound(permanentVariable.soundVolumn);
+			soundPlayer.setSound(permanentVariable.soundOn);
 			soundPlayer.loadSound("RELOAD_SOUND","Sounds/Reload");
 		}
 	}
@@ -323,7 +323,7 @@ public partial class ShopMenu : MonoBehaviour {
 	}
 	
 	public void savePlayerDetails() {
-		System.IO.StreamWriter stream = new System.IO.StreamWriter(Application.persistentDataPath+"/player"+1+".txt");
+		System.IO.StreamWriter stream = new System.IO.StreamWriter(Application.persistentDataPath+"/player1.txt");
 		playerData[3] = ""+player_cash;
 		
 		//save the medal unlocked
@@ -356,9 +356,9 @@ public partial class ShopMenu : MonoBehaviour {
 	}
 	
 	public void loadPlayerDetails() {
-		var ChracterFile = System.IO.File.OpenText(Application.persistentDataPath+"/player"+1+".txt");
-   		var content = ChracterFile.ReadToEnd();
-    	ChracterFile.Close();
+		var reader = System.IO.File.OpenText(Application.persistentDataPath+"/player1.txt");
+   		var content = reader.ReadToEnd();
+    	reader.Close();
     	
     	playerData = content.Split('\n');
     	
@@ -586,20 +586,20 @@ public partial class ShopMenu : MonoBehaviour {
 	public void updateAnimatedUI() {
 		int h;
 		int moveY;
-		float timer;
+		float height;
 		
 		if(shopMenu1.pixelInset.height < Constants.screenHeight) {
 			moveY = (int)shopMenu1.pixelInset.top;
-			timer = shopMenu1.pixelInset.height;
+			height = shopMenu1.pixelInset.height;
 			
 			// The top moves down at half the growth rate, so the panel opens evenly around its
 			// centre line at y=240 and ends at top 0 with full height.
 			moveY = (int)(moveY - speed1*Time.deltaTime/2);
-			timer += speed1*Time.deltaTime;
+			height += speed1*Time.deltaTime;
 			
-			if(timer >= Constants.screenHeight) {
+			if(height >= Constants.screenHeight) {
 				moveY = 0;
-				timer = Constants.screenHeight;
+				height = Constants.screenHeight;
 				
 				for(h = 0; h < 3; h++) {
 					if(!meleeMenu)
@@ -614,7 +614,7 @@ public partial class ShopMenu : MonoBehaviour {
 				for(h = 0; h < 2; h++)
 					scrollButton[h].enabled = true;
 			}
-			shopMenu1.pixelInset = new Rect(shopMenu1.pixelInset.left,moveY,shopMenu1.pixelInset.width,timer);
+			shopMenu1.pixelInset = new Rect(shopMenu1.pixelInset.left,moveY,shopMenu1.pixelInset.width,height);
 		}else {
 			int targetMove;
 			int initialMove;
@@ -762,10 +762,10 @@ public partial class ShopMenu : MonoBehaviour {
 	}
 	
 	public void loadMedalText() {
-		TextAsset currentScript = (TextAsset)Resources.Load("Stage/medal", typeof(TextAsset));
-		var ChracterFile = new System.IO.StringReader(currentScript.text);
-   		var content = ChracterFile.ReadToEnd();
-    	ChracterFile.Close();
+		TextAsset medalFile = (TextAsset)Resources.Load("Stage/medal", typeof(TextAsset));
+		var reader = new System.IO.StringReader(medalFile.text);
+   		var content = reader.ReadToEnd();
+    	reader.Close();
     	
     	string[] medalLine = content.Split('\n');
     	

@@ -34,15 +34,15 @@ public class MenuTests : SaveFolderTest
 		Assert.Contains("texture button1 ", Run("show"));
 
 		string shown = Run("tap 500 320", "show");
-		Assert.False(Permanent().musicVolumn);
-		Assert.True(Permanent().soundVolumn);
+		Assert.False(Permanent().musicOn);
+		Assert.True(Permanent().soundOn);
 		Assert.Contains("texture button2 ", shown);
 		Assert.DoesNotContain("texture button1 ", shown);
 
 		Assert.Contains("scene 0", Run("key escape", "wait 1"));
 		Open(5);
 		shown = Run("show");
-		Assert.False(Permanent().musicVolumn);
+		Assert.False(Permanent().musicOn);
 		Assert.Contains("texture button2 ", shown);
 		Assert.DoesNotContain("texture button1 ", shown);
 	}
