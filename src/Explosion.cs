@@ -20,20 +20,20 @@ public class Explosion : MonoBehaviour {
 	
 	public virtual void  OnCollisionEnter (Collision collision)
 	{
-		GameObject gameObject = collision.gameObject;
-		if(gameObject != null)
+		GameObject other = collision.gameObject;
+		if(other != null)
 		{			
 			// Hits on the player tag or the melee object are ignored.
-			if(!gameObject.tag.Equals("player") && !gameObject.name.Equals("melee"))
+			if(!other.tag.Equals("player") && !other.name.Equals("melee"))
 			{
-				if(gameObject.tag.Equals("obstacle"))
+				if(other.tag.Equals("obstacle"))
 				{
-					Obstacle obs = (Obstacle)gameObject.GetComponent("Obstacle");
+					Obstacle obs = (Obstacle)other.GetComponent("Obstacle");
 					obs.OnDamage(damage);
 				}
 				else
 				{
-					Player player = (Player)gameObject.GetComponent("Player");
+					Player player = (Player)other.GetComponent("Player");
 					if(player != null)
 						player.OnDamage(damage);
 				}	

@@ -107,23 +107,23 @@ public class LoseMenu : MonoBehaviour {
 	public virtual void getLvl ( int exp ) {
 		
 		int lvl = 1;
-		var tmp = exp;
+		var remainingExp = exp;
 		int expNeeded = 50;
 		
-		while ( tmp >= expNeeded ) {
+		while ( remainingExp >= expNeeded ) {
 			lvl = lvl + 1;
 			
 			if ( lvl == 50 ) {
-				tmp = expNeeded;
+				remainingExp = expNeeded;
 				break;
 			}
 			
-			tmp -= expNeeded;
+			remainingExp -= expNeeded;
 			expNeeded = (int)( 1.17f * expNeeded );
 		}
 		
 		info_value[0].text = string.Empty + lvl;
-		info_value[1].text = tmp + "/" + expNeeded;
+		info_value[1].text = remainingExp + "/" + expNeeded;
 		
 	}
 	

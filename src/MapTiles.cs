@@ -319,13 +319,13 @@ public class MapTiles : MonoBehaviour {
 			//get the number of types
 			int totalTypeOfEnemy = totalTypes.Length/2;
 			//get the index for the enemy as well as the quantity
-			int[] temp = new int[totalTypeOfEnemy];
+			int[] enemyIndex = new int[totalTypeOfEnemy];
 			enemyTotal = new int[totalTypeOfEnemy];
 			totalEnemies = 0;
 			for(i=0; i<totalTypeOfEnemy; i++) {
 				// Example: "3,5,7,2" gives types for ids 3 and 7, counts 5 and 2, and totalEnemies
 				// 7. A trailing unpaired value is ignored by the /2.
-				temp[i] = permanentVariable.getEnemyIndexById(int.Parse(totalTypes[i*2]));
+				enemyIndex[i] = permanentVariable.getEnemyIndexById(int.Parse(totalTypes[i*2]));
 				enemyTotal[i] = int.Parse(totalTypes[i*2+1]);
 				totalEnemies += enemyTotal[i];
 			}
@@ -334,7 +334,7 @@ public class MapTiles : MonoBehaviour {
 			// instances are reused after they die, but at most 10 of one type are alive at once.
 			enemyList = new GameObject[totalTypeOfEnemy*10];
 			for(i=0; i<enemyList.Length; i++) {
-				int index = temp[i/10];
+				int index = enemyIndex[i/10];
 				enemyList[i] = (GameObject)Instantiate(Resources.Load("Prefabs/" + permanentVariable.enemyData[index].prefab));
 				eInfo = (Player)enemyList[i].GetComponent("Player");
 				eInfo.insertPlayerInfo(new Vector3(0,0,10), permanentVariable.enemyData[index].name, permanentVariable.enemyData[index].health, true, 0);
@@ -467,14 +467,14 @@ public class MapTiles : MonoBehaviour {
 	}
 
 	public virtual void renderMapTiles() {
-		Object CObject = Resources.Load("Prefabs/Tile0");
+		Object tilePrefab = Resources.Load("Prefabs/Tile0");
 		int[][] map =  new int[][] {new int[12], new int[12], new int[12], new int[12], new int[12], new int[12]};
-		GameObject Desert = (GameObject)Instantiate(CObject);
+		GameObject tile = (GameObject)Instantiate(tilePrefab);
 
 		for(int row = 0; row < map.Length; row++) {
 			for(int col = 0; col < map[row].Length; col++) {
-				Desert.transform.position = new Vector3(Constants.startX+Desert.transform.localScale.x/2+col*Desert.transform.localScale.x, Constants.startY-Desert.transform.localScale.y/2-row*Desert.transform.localScale.y, 0.0f);
-				OTSprite sprite = (OTSprite)Desert.GetComponent("OTSprite");
+				tile.transform.position = new Vector3(Constants.startX+tile.transform.localScale.x/2+col*tile.transform.localScale.x, Constants.startY-tile.transform.localScale.y/2-row*tile.transform.localScale.y, 0.0f);
+				OTSprite sprite = (OTSprite)tile.GetComponent("OTSprite");
 				sprite._frameIndex = map[row][col];
 			}
 		}
@@ -525,25 +525,25 @@ public class MapTiles : MonoBehaviour {
 		mapMoveX = 0;
 		mapMoveY = 0;
 		
-		Object CObject = Resources.Load("Prefabs/map/MapSnow");
+		Object mapPrefab = Resources.Load("Prefabs/map/MapSnow");
 		// Themes change every 12 levels. Above 60 the initial snow prefab stays.
 		if(level <= 12)
-			CObject = Resources.Load("Prefabs/map/MapSnow");
+			mapPrefab = Resources.Load("Prefabs/map/MapSnow");
 		else if(level <= 24)
-			CObject = Resources.Load("Prefabs/map/MapDesert");
+			mapPrefab = Resources.Load("Prefabs/map/MapDesert");
 		else if(level <= 36)
-			CObject = Resources.Load("Prefabs/map/MapSwamp");
+			mapPrefab = Resources.Load("Prefabs/map/MapSwamp");
 		else if(level <= 48)
-			CObject = Resources.Load("Prefabs/map/MapLava");
+			mapPrefab = Resources.Load("Prefabs/map/MapLava");
 		else if(level <= 60)
-			CObject = Resources.Load("Prefabs/map/MapAlien");
+			mapPrefab = Resources.Load("Prefabs/map/MapAlien");
 		
 		loadMapData();
 		
 		int count = 0;
 		OTSprite sprite = null;
 		for(i=0; i<maxTiles; i++) {
-			tiles[i].tile = (GameObject) Instantiate(CObject);
+			tiles[i].tile = (GameObject) Instantiate(mapPrefab);
 			sprite = (OTSprite)tiles[i].tile.GetComponent("OTSprite");
 			sprite._size = new Vector2(tileScale, tileScale);
 			Vector3 scale = tiles[i].tile.transform.localScale;

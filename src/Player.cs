@@ -454,9 +454,9 @@ public partial class Player : MonoBehaviour
 		
 		weapon.ammoLeft--;
 		changeSprite(radian);
-		// 57.29578 is degrees per radian. Both branches give (degree - 90) wrapped into 0..360, so
-		// the effect points along the shot. For example, 0° becomes 270° and 180° becomes 90°.
-		float degree = radian * 57.29578f;
+		// Rad2Deg turns radians into degrees. Both branches give (degree - 90) wrapped into 0..360,
+		// so the effect points along the shot. For example, 0° becomes 270° and 180° becomes 90°.
+		float degree = radian * Mathf.Rad2Deg;
 		float shootRadian;
 		
 		// Atan2 gives degrees in -180..180, so the first two branches add the same 270 and only
@@ -749,7 +749,7 @@ public partial class Player : MonoBehaviour
 	
 	public virtual void changeSprite(float radian)
 	{
-		float degree = radian * 57.29578f;
+		float degree = radian * Mathf.Rad2Deg;
 		int direction;
 		Quaternion rotation;
 		
@@ -824,7 +824,7 @@ public partial class Player : MonoBehaviour
 	
 	public virtual void performMelee(float radian)
 	{
-		float degree = radian * 57.29578f;
+		float degree = radian * Mathf.Rad2Deg;
 		int direction;
 		Quaternion rotation;
 		

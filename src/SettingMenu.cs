@@ -199,12 +199,12 @@ public partial class SettingMenu : MonoBehaviour  {
 		int newW = w*Constants.screenWidth/800;
 		int newH = h*Constants.screenHeight/480;
 
-		GUITexture a;
+		GUITexture texture;
 		// The named object must exist in the scene and carry a GUITexture, otherwise this line
 		// throws.
-		a = (GUITexture)GameObject.Find(Object).GetComponent(typeof(GUITexture));
-		a.pixelInset = new Rect(newX,newY,newW,newH);
-		return a;
+		texture = (GUITexture)GameObject.Find(Object).GetComponent(typeof(GUITexture));
+		texture.pixelInset = new Rect(newX,newY,newW,newH);
+		return texture;
 	}
 
 	//function to set the position of user inteface according to Constants
@@ -214,12 +214,12 @@ public partial class SettingMenu : MonoBehaviour  {
 		// inset size.
 		int newX = x*Constants.screenWidth/800;
 		int newY = y*Constants.screenHeight/480;
-		GUIText a;
-		a = (GUIText)GameObject.Find(Object).GetComponent(typeof(GUIText));
+		GUIText text;
+		text = (GUIText)GameObject.Find(Object).GetComponent(typeof(GUIText));
 
-		a.pixelOffset = new Vector2(newX,newY);
+		text.pixelOffset = new Vector2(newX,newY);
 
-		return a;
+		return text;
 	}
 	public virtual void loadScreen(int screen)
 	{

@@ -213,11 +213,11 @@ public class WeaponManager
 		
 		var counter = 0;
 		
-		string[] temp2 = null;
+		string[] indexes = null;
 		if (!temp.Equals(""))
 		{
-			temp2 = temp.Split(new char[] {','});
-			counter = temp2.Length;
+			indexes = temp.Split(new char[] {','});
+			counter = indexes.Length;
 		}
 		else
 			counter = 0;
@@ -225,10 +225,10 @@ public class WeaponManager
 		int[] availableWeapons = null;
 		
 		if (counter > 0)
-			availableWeapons = new int[temp2.Length-1];
+			availableWeapons = new int[indexes.Length-1];
 		
 		for (x = 0; x < counter-1; x++)
-			availableWeapons[x] = int.Parse(temp2[x]);
+			availableWeapons[x] = int.Parse(indexes[x]);
 		
 		return availableWeapons;
 	}
