@@ -80,10 +80,10 @@ public class LoseMenu : MonoBehaviour {
 		int newW = w * Constants.screenWidth / 800;
 		int newH = h * Constants.screenHeight / 480;
 		
- 		var tmp = (GUITexture) GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
-		tmp.pixelInset = new Rect( newX, newY, newW, newH );
+ 		var texture = (GUITexture) GameObject.Find( str ).GetComponent( typeof( GUITexture ) );
+		texture.pixelInset = new Rect( newX, newY, newW, newH );
 		
-		return tmp;
+		return texture;
 	
 	}
 	
@@ -92,10 +92,10 @@ public class LoseMenu : MonoBehaviour {
 		int newX = x * Constants.screenWidth / 800;
 		int newY = y * Constants.screenHeight / 480;
 		
- 		var tmp = (GUIText) GameObject.Find( str ).GetComponent( typeof( GUIText ) );
-		tmp.pixelOffset = new Vector2( newX, newY );
+ 		var text = (GUIText) GameObject.Find( str ).GetComponent( typeof( GUIText ) );
+		text.pixelOffset = new Vector2( newX, newY );
 		
-		return tmp;
+		return text;
 	
 	}
 	
