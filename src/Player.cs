@@ -280,7 +280,7 @@ public partial class Player : MonoBehaviour
 		int type = weapon.type;
 		if (type == Constants.RIFLE)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			rifleBulletAmount = 15;
 			for (i = 0; i < rifleBulletAmount; i++)
 			{
@@ -291,7 +291,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.SHOTGUN)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			shotgunBulletAmount = 15;
 			for (i = 0; i < shotgunBulletAmount; i++)
 			{
@@ -304,7 +304,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.MISSILE)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			missileBulletAmount = 26;
 			for (i = 0; i < missileBulletAmount; i++)
 			{
@@ -316,7 +316,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.LASER)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			laserBulletAmount = 10;
 			for (i = 0; i < laserBulletAmount; i++)
 			{
@@ -327,7 +327,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.GRENADE)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			grenadeBulletAmount = 10;
 			for (i = 0; i < grenadeBulletAmount; i++)
 			{
@@ -338,7 +338,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.LASER2)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			laser2BulletAmount = 15;
 			for (i = 0; i < laser2BulletAmount; i++)
 			{
@@ -350,7 +350,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.ROCKET)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			rocketBulletAmount = 10;
 			for (i = 0; i < rocketBulletAmount; i++)
 			{
@@ -361,7 +361,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.GRENADE2)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			grenade2BulletAmount = 10;
 			for (i = 0; i < grenade2BulletAmount; i++)
 			{
@@ -372,7 +372,7 @@ public partial class Player : MonoBehaviour
 		}
 		else if (type == Constants.MELEE)
 		{
-			bulletPrefab = Resources.Load((string)weapon.prefab);
+			bulletPrefab = Resources.Load(weapon.prefab);
 			GameObject meleeEffectClone = (GameObject)Instantiate(bulletPrefab);
 			meleeScript = (Melee)meleeEffectClone.GetComponent("Melee");
 			meleeScript.SetMeleeAttack(weapon.damage, weapon.particle);

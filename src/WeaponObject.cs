@@ -6,7 +6,7 @@ using UnityEngine;
 [System.Serializable]
 public class WeaponObject
 {
-	public object prefab;
+	public string prefab;
 	public string name;
 	public int index;
 	public int type;
